@@ -1,0 +1,85 @@
+using CreatechFramework.CacheManager;
+using System;
+using System.IO;
+using System.Net;
+using System.Linq;
+
+namespace SocketAsyncServer
+{
+    public partial class MesajYonetimi
+    {
+        private static void sendSms(string numara, string msj)
+        {
+            // Any failure, including a bad URI or an HTTP error status, is swallowed, so the
+            // caller never learns of it.
+            try
+            {
+                // Both values are percent-escaped so spaces, '&' or '=' in the message cannot
+                // split the query string; null becomes an empty parameter.
+                Uri url = new Uri(string.Format("http://203.0.113.10:9090/index.php?numara={0}&mesaj={1}", Uri.EscapeDataString(numara ?? ""), Uri.EscapeDataString(msj ?? "")));
+
+                //Create the request
+                HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
+                request.Method = "GET";
+                // int.MaxValue makes the synchronous GetResponse wait about 24.8 days, so a silent
+                // gateway blocks the calling thread almost indefinitely.
+                request.Timeout = int.MaxValue;
+                request.ContentType = "application/json";
+
+                //read the response from server
+                using (WebResponse response = request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    // The body is read only so the response is fully consumed before disposal; its
+                    // content is not used.
+                    string output = reader.ReadToEnd();
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        private static void sendArama(string numara, string msj)
+        {
+            try
+            {
+                // The number is escaped and then prefixed with 90, and the message is sent wrapped
+                // in %27 quotes.
+                Uri url = new Uri(string.Format("https://api.sanal.link//api/cagri?api_key=YOUR_API_KEY&santral_id=YOUR_SANTRAL_ID&aranacak_no=90{0}&numara=900000000000&uygulama_id=YOUR_APP_ID&uygulama_parametre=%27{1}%27", Uri.EscapeDataString(numara ?? ""), Uri.EscapeDataString(msj ?? "")));
+
+                //Create the request
+                HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
+                request.Method = "GET";
+                request.Timeout = int.MaxValue;
+                request.ContentType = "application/json";
+
+                //read the response from server
+                using (WebResponse response = request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    string output = reader.ReadToEnd();
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        private void sendIoSoket(string msj, string bsk)
+        {
+            try
+            {
+                // The literal "mesaj" is never forwarded; any other text, including null or empty,
+                // is passed to gonderAsync.
+                if (msj != "mesaj")
+                {
+                    _ioSoket.gonderAsync(bsk, msj);
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+    }
+}
