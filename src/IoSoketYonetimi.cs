@@ -31,7 +31,6 @@ namespace SocketAsyncServer
             var socket = new SocketIOClient.SocketIO(serverUri, new SocketIOClient.SocketIOOptions
             {
                 ConnectionTimeout = TimeSpan.FromSeconds(30),
-                EnabledSslProtocols = SslProtocols.None,
                 Reconnection = true, 
                 ReconnectionDelay = 1000,
                 ReconnectionDelayMax = 5000
@@ -205,7 +204,7 @@ END CATCH
             socket.OnPing += Socket_OnPing;
             socket.OnPong += Socket_OnPong;
             socket.OnDisconnected += Socket_OnDisconnected;
-            socket.OnReconnecting += Socket_OnReconnecting;
+            socket.OnReconnectAttempt += Socket_OnReconnecting;
 
             socket.ConnectAsync();
 

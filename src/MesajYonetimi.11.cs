@@ -1,4 +1,3 @@
-using Class_Kütüphanesi;
 using Microsoft.AspNet.SignalR.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1337,9 +1337,8 @@ namespace SocketAsyncServer
                                                             _get_message._msj.TAKOGRAF_SURUCU_2_KART = dormelia.TAKOGRAF_SURUCU_2_KART.KART_TAKILI;
                                                         }
 
-                                                        // Four-bit driving-time states. The checks run in
-                                                        // order, so when several compare equal, the last
-                                                        // matching assignment is the one that stays.
+                                                        // Four-bit driving-time states, one value each;
+                                                        // "1110" is an error, "1111" not available.
                                                         if (_byte3.Substring(4, 4) == "0000")
                                                         {
                                                             _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.NORMAL;
@@ -1368,7 +1367,7 @@ namespace SocketAsyncServer
                                                         {
                                                             _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_16_SAAT_DOLDU;
                                                         }
-                                                        if (_byte3.Substring(4, 4) == "0110")
+                                                        if (_byte3.Substring(4, 4) == "1110")
                                                         {
                                                             _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.HATA_OLUSTU;
                                                         }
@@ -1423,7 +1422,7 @@ namespace SocketAsyncServer
                                                         {
                                                             _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_16_SAAT_DOLDU;
                                                         }
-                                                        if (_byte2.Substring(4, 4) == "0110")
+                                                        if (_byte2.Substring(4, 4) == "1110")
                                                         {
                                                             _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.HATA_OLUSTU;
                                                         }

@@ -490,7 +490,7 @@ namespace SocketAsyncServer
         private static void sendMail(string konu,string msj,string to,string at)
         {
             MailMessage oMail =new MailMessage();
-            SmtpClient oSmtp = new SmtpClient("203.0.113.10");
+            SmtpClient oSmtp = new SmtpClient(SABITLER.MailSunucusu);
             oMail.From = new MailAddress("no-reply@mailer.example");
             try
             {

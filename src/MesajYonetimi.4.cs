@@ -1,4 +1,3 @@
-using CreatechFramework.CacheManager;
 using System;
 using System.IO;
 using System.Net;
@@ -16,7 +15,7 @@ namespace SocketAsyncServer
             {
                 // Both values are percent-escaped so spaces, '&' or '=' in the message cannot
                 // split the query string; null becomes an empty parameter.
-                Uri url = new Uri(string.Format("http://203.0.113.10:9090/index.php?numara={0}&mesaj={1}", Uri.EscapeDataString(numara ?? ""), Uri.EscapeDataString(msj ?? "")));
+                Uri url = new Uri(string.Format(dormelia.SABITLER.SmsAdresi + "?numara={0}&mesaj={1}", Uri.EscapeDataString(numara ?? ""), Uri.EscapeDataString(msj ?? "")));
 
                 //Create the request
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
@@ -46,7 +45,7 @@ namespace SocketAsyncServer
             {
                 // The number is escaped and then prefixed with 90, and the message is sent wrapped
                 // in %27 quotes.
-                Uri url = new Uri(string.Format("https://api.sanal.link//api/cagri?api_key=YOUR_API_KEY&santral_id=YOUR_SANTRAL_ID&aranacak_no=90{0}&numara=900000000000&uygulama_id=YOUR_APP_ID&uygulama_parametre=%27{1}%27", Uri.EscapeDataString(numara ?? ""), Uri.EscapeDataString(msj ?? "")));
+                Uri url = new Uri(string.Format(dormelia.SABITLER.AramaAdresi + "?api_key=YOUR_API_KEY&santral_id=YOUR_SANTRAL_ID&aranacak_no=90{0}&numara=900000000000&uygulama_id=YOUR_APP_ID&uygulama_parametre=%27{1}%27", Uri.EscapeDataString(numara ?? ""), Uri.EscapeDataString(msj ?? "")));
 
                 //Create the request
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using static SocketAsyncServer.dormelia;
+using SocketAsyncServer.dormelia;
 
 namespace SocketAsyncServer
 {

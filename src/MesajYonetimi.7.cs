@@ -1,12 +1,9 @@
-using CreatechFramework;
 using System;
 using System.Data.SqlClient;
 using System.Linq;
-using ClousureNumberSpace;
 using SocketAsyncServer.dormelia;
 using System.Net.Sockets;
 using Npgsql;
-using EventFire;
 using System.Web.Script.Serialization;
 using System.Web.UI.WebControls.Expressions;
 using SocketIOClient;

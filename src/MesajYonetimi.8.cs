@@ -12,8 +12,6 @@ namespace SocketAsyncServer
 {
     public partial class MesajYonetimi
     {
-        private System.Timers.Timer timerMain;
-        private System.Timers.Timer timerProgramlama;
         /// <summary>
         /// Compares msj with the previous message kept on each socket entry for the same IMEI. On a
         /// harsh braking match it writes one ALARM_TESPITLERI row and one ALARM_KAYIT row. It

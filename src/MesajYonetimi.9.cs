@@ -74,7 +74,7 @@ namespace SocketAsyncServer
                         // method closes the old instance.
                         _ioSoket = null;
                         Thread.Sleep(1000);
-                        _ioSoket = new IoSoketYonetimi("http://172.16.35.200:1209");
+                        _ioSoket = new IoSoketYonetimi(SABITLER.IoSoketAdresi);
                        
                         SABITLER.soketKontrol = null;
                         SABITLER._ioSoketHataSayisi += 1;

@@ -1,4 +1,3 @@
-using CreatechFramework.CacheManager;
 using Npgsql;
 using SocketAsyncServer.dormelia;
 using SocketIOClient;
@@ -45,7 +44,7 @@ namespace SocketAsyncServer
             timerProgramlamaYeni = new System.Timers.Timer(1000 * 2);
             timerProgramlamaYeni.Elapsed += new System.Timers.ElapsedEventHandler(timerProgramlamaYeni_Elapsed);
             timerProgramlamaYeni.Enabled = true;
-            _ioSoket = new IoSoketYonetimi("http://172.16.35.200:1209");
+            _ioSoket = new IoSoketYonetimi(SABITLER.IoSoketAdresi);
             logYonetimi.logYaz("Mesaj yönetimi başladı...");
             try
             {

@@ -31,8 +31,8 @@ namespace SocketAsyncServer
             SocketListener listener = new SocketListener(numConnections1, bufferSize, mesajYonetimi);
 
 
-            // Binds to a fixed local address, so the server can only start on a host that owns it.
-            listener.Start("172.16.35.3", port);
+            // Binds to the address of the DinlemeAdresi setting.
+            listener.Start(SABITLER.DinlemeAdresi, port);
             // Message processing starts after the listener is already accepting connections.
             mesajYonetimi.basla();
             // Keep the console open.

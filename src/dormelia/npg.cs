@@ -20,7 +20,7 @@ namespace SocketAsyncServer.dormelia
             try
             {
                 // PostgreSQL bağlantı bilgileri
-                string connectionString = "Host=172.16.35.201;Username=postgres;Password=<password>;Database=OSM";
+                string connectionString = SABITLER.OsmBaglanti;
 
                 // The database function takes longitude first, so boylam is bound before enlem.
                 string query = "SELECT public.get_adres(@boylam,@enlem)";
