@@ -38,7 +38,7 @@ namespace SocketAsyncServer
                         if (dormelia.SABITLER.parsDouble(_dataSp[3]) != null)
                         {
                             string _ime = _dataSp[2];
-                            double _deger = Convert.ToDouble(_dataSp[3]);
+                            double _deger = Convert.ToDouble(_dataSp[3].Replace('.', ','));
                             if (!dormelia.SABITLER.IsNumeric(_ime))
                             {
                                 return null;
@@ -1520,7 +1520,7 @@ namespace SocketAsyncServer
                                     break;
                                 case "8": //Kutu değişim  
                                     break;
-                                case "9": //Ext durum 
+                                case "09": //Ext durum 
                                     _okunanIndex += 4;
                                     _secilenIndex += 6;
                                     break;

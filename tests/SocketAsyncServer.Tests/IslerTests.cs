@@ -57,14 +57,10 @@ namespace SocketAsyncServer.Tests
         }
 
         /// <summary>A device connection to a socket the test holds, registered as the program does.</summary>
-        private static TcpClient BagliCihaz(string imei, string plaka)
+        private static Ortam.SoketCifti BagliCihaz(string imei, string plaka)
         {
-            var l = new TcpListener(System.Net.IPAddress.Loopback, 0);
-            l.Start();
-            var c = new TcpClient("127.0.0.1", ((System.Net.IPEndPoint)l.LocalEndpoint).Port);
-            Socket s = l.AcceptSocket();
-            l.Stop();
-            SABITLER._sockets.Add(new GelenSocketInfo { GID = Guid.NewGuid().ToString(), SOCKET = s, IMEI = imei, PLAKA = plaka, OLUSTURULMA_TARIHI = DateTime.Now, MSJ = new MSJ() });
+            var c = new Ortam.SoketCifti();
+            SABITLER._sockets.Add(new GelenSocketInfo { GID = Guid.NewGuid().ToString(), SOCKET = c.Sunucu, IMEI = imei, PLAKA = plaka, OLUSTURULMA_TARIHI = DateTime.Now, MSJ = new MSJ() });
             return c;
         }
 
@@ -193,7 +189,7 @@ namespace SocketAsyncServer.Tests
             MesajYonetimi m = WebeBagli();
             try
             {
-                using (TcpClient cihaz = BagliCihaz(Ortam.Imei1, Ortam.Plaka1))
+                using (Ortam.SoketCifti cihaz = BagliCihaz(Ortam.Imei1, Ortam.Plaka1))
                 {
                     h.Web.Yaz("uzakprogram @@" + Ortam.Imei1);
                     Kadar(() => SABITLER.atsProgramlamaImei == Ortam.Imei1);
@@ -205,7 +201,7 @@ namespace SocketAsyncServer.Tests
                     h.Sql.Bekle(10, "\"t\":\"select\"", "ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL", "861234567890124");
 
                     h.Web.Yaz("BUZZER_WIN " + Ortam.Imei1 + ";1");
-                    Assert.Equal("#ID;1234;10;1234!", Oku(cihaz));
+                    Assert.Equal("#ID;1234;10;1234!", cihaz.Oku(17));
 
                     SABITLER.soketKontrol = null;
                     h.Web.Yaz("kontrol 1");
@@ -275,7 +271,7 @@ namespace SocketAsyncServer.Tests
             m.setMsjData(msj);
             Thread.Sleep(20);
             m.setMsjData(msj);
-            Assert.Equal("Eminönü, Fatih, İstanbul", SABITLER._soketKayitLog[Ortam.Imei2].ADRES);
+            Assert.Equal("Taksim Meydanı, Beyoğlu, İstanbul", SABITLER._soketKayitLog[Ortam.Imei2].ADRES);
         }
 
         [Fact]
@@ -283,12 +279,12 @@ namespace SocketAsyncServer.Tests
         {
             var m = new MesajYonetimi();
             Ortam.Ata(m, "timerProgramlamaYeni", new System.Timers.Timer(int.MaxValue));
-            using (TcpClient cihaz = BagliCihaz(Ortam.Imei1, Ortam.Plaka1))
+            using (Ortam.SoketCifti cihaz = BagliCihaz(Ortam.Imei1, Ortam.Plaka1))
             {
                 Ortam.Cagir(m, "programlamaYeni");
                 PROGRAMLAMA takip = SABITLER._programtakip.Find(x => x.IMEI == Ortam.Imei1);
                 Assert.NotNull(takip);
-                Assert.Equal(takip.PROGRAM_KODU, Oku(cihaz));
+                Assert.Equal(takip.PROGRAM_KODU, cihaz.Oku(takip.PROGRAM_KODU.Length));
                 h.Sql.Bekle(10, "GONDERIM_TARIHI = GETDATE()", "\"@ID\":" + takip.ID);
             }
         }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using SocketAsyncServer.dormelia;
 using Xunit;
 
@@ -49,13 +52,44 @@ namespace SocketAsyncServer.Tests
         }
 
         /// <summary>
-        /// An "@L" location message as a device sends it: 22 characters of prefix and IMEI, the
-        /// 54-character header (time, GPS index, position, status, knots, km, heading, event
-        /// code), the optional blocks and the closing character.
+        /// An "@L" message: "@L;01" + IMEI (raw 5..19) + ";0" + payload (raw 22..) + "!". Payload:
+        /// date 0..11, GPS index 12, latitude 13..20, column 21 (not read), longitude 22..30, status
+        /// 30..37, speed 38..41, km 42..47, heading 48..50, event 51..53, optional blocks from 54.
+        /// The parser reads column 30 both as the last longitude digit and as the first status hex
+        /// digit, so durum gives only status hex digits 1..7 and digit 0 is the "5" of the longitude.
         /// </summary>
-        public static string L(string imei, int knot = 54, string durum = "00000000", string olay = "000", string bloklar = "")
+        public static string L(string imei = Imei1, string tarih = "150324103045", string durum = "0000000", string olay = "000", string ekler = "", int knot = 54)
         {
-            return "@L000" + imei + "00" + DateTime.UtcNow.ToString("ddMMyyHHmmss") + "4" + "41012345" + "N" + "02858500" + durum + knot.ToString("X4") + "0003E8" + "0B4" + olay + bloklar + "!";
+            string yuk = tarih + "4" + "41012345" + "0" + "02859876" + "5" + durum + knot.ToString("X4") + "0003E8" + "0B4" + olay + ekler;
+            return "@L;01" + imei + ";0" + yuk + "!";
+        }
+
+        /// <summary>A loopback TCP pair: Sunucu is the server-side socket, Cihaz the device.</summary>
+        public sealed class SoketCifti : IDisposable
+        {
+            readonly TcpListener dinleyici = new TcpListener(IPAddress.Loopback, 0);
+            public readonly TcpClient Cihaz = new TcpClient();
+            public readonly Socket Sunucu;
+
+            public SoketCifti()
+            {
+                dinleyici.Start();
+                Cihaz.Connect(IPAddress.Loopback, ((IPEndPoint)dinleyici.LocalEndpoint).Port);
+                Sunucu = dinleyici.AcceptSocket();
+                Cihaz.ReceiveTimeout = 5000;
+            }
+
+            public string Oku(int n)
+            {
+                var b = new byte[n];
+                int o = 0, r;
+                while (o < n && (r = Cihaz.GetStream().Read(b, o, n - o)) > 0) o += r;
+                return Encoding.ASCII.GetString(b, 0, o);
+            }
+
+            public int Bekleyen() { System.Threading.Thread.Sleep(200); return Cihaz.Available; }
+
+            public void Dispose() { Cihaz.Close(); Sunucu.Close(); dinleyici.Stop(); }
         }
 
         public static object Cagir(object nesne, string metot, params object[] argumanlar)
