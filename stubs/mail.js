@@ -25,7 +25,7 @@ const log = (o) => process.stdout.write(JSON.stringify(o) + '\n');
 if (!fs.existsSync(keyFile) || !fs.existsSync(certFile)) {
   fs.mkdirSync(certDir, { recursive: true });
   execFileSync('openssl', ['req', '-x509', '-newkey', 'rsa:2048', '-nodes', '-sha256',
-    '-days', '3650', '-keyout', keyFile, '-out', certFile, '-subj', '/CN=127.0.0.1',
+    '-days', '3650', '-keyout', keyFile, '-out', certFile, '-subj', '/CN=127.0.0.1/O=stub ' + Date.now(),
     '-addext', 'subjectAltName=IP:127.0.0.1', '-addext', 'basicConstraints=critical,CA:TRUE'],
     { stdio: 'ignore' });
   log({ t: 'cert', created: certFile });
