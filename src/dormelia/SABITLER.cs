@@ -94,11 +94,16 @@ namespace SocketAsyncServer.dormelia
             return liste;
         }
 
+        private static List<T> onbellek<T>(ref List<T> liste, int yenile, string tablo) where T : new()
+        {
+            if (liste == null || yenile != 0)
+                liste = tabloOku<T>("SELECT * FROM " + tablo);
+            return liste;
+        }
+
         public static ARAC_DETAY getAracDetay(string imei, int yenile)
         {
-            if (_aracDetaylar == null || yenile != 0)
-                _aracDetaylar = tabloOku<ARAC_DETAY>("SELECT * FROM TRACING_DB.dbo.ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL");
-            return _aracDetaylar.Find(x => x.IMEI == imei);
+            return onbellek(ref _aracDetaylar, yenile, "TRACING_DB.dbo.ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL").Find(x => x.IMEI == imei);
         }
 
         /// <summary>
@@ -114,54 +119,13 @@ namespace SocketAsyncServer.dormelia
             logYonetimi.logYaz("Yeni cihaz yüklendi: " + imei + " (" + yeni.Count + ")");
         }
 
-        public static List<CIHAZLAR> getCihazlar(int yenile)
-        {
-            if (_cihazlar == null || yenile != 0)
-                _cihazlar = tabloOku<CIHAZLAR>("SELECT * FROM MIROLOR_DEVICE.dbo.CIHAZLAR");
-            return _cihazlar;
-        }
-
-        public static List<ROMORK> getRomorklar(int yenile)
-        {
-            if (_romorklar == null || yenile != 0)
-                _romorklar = tabloOku<ROMORK>("SELECT * FROM TRACING_DB.dbo.ROMORK");
-            return _romorklar;
-        }
-
-        public static List<ARAC_SEN> getAracSen(int yenile)
-        {
-            if (_aracSenler == null || yenile != 0)
-                _aracSenler = tabloOku<ARAC_SEN>("SELECT * FROM TRACING_DB.dbo.ARAC_SEN");
-            return _aracSenler;
-        }
-
-        public static List<ARAC_BIO> getAracBio(int yenile)
-        {
-            if (_aracBioler == null || yenile != 0)
-                _aracBioler = tabloOku<ARAC_BIO>("SELECT * FROM TRACING_DB.dbo.ARAC_BIO");
-            return _aracBioler;
-        }
-
-        public static List<ARAC_PROJELER> getAracProjeler(int yenile)
-        {
-            if (_aracProjeler == null || yenile != 0)
-                _aracProjeler = tabloOku<ARAC_PROJELER>("SELECT * FROM TRACING_DB.dbo.ARAC_PROJELER");
-            return _aracProjeler;
-        }
-
-        public static List<ARAC_HIZ_LIMITLERI> getAracHizLimitleri(int yenile)
-        {
-            if (_aracHizLimitleri == null || yenile != 0)
-                _aracHizLimitleri = tabloOku<ARAC_HIZ_LIMITLERI>("SELECT * FROM TRACING_DB.dbo.ARAC_HIZ_LIMITLERI");
-            return _aracHizLimitleri;
-        }
-
-        public static List<ORTAM_DENETIMI_OLAYLAR> getOrtamDenetimiOlaylar()
-        {
-            if (_ortamDenetimiOlaylar == null)
-                _ortamDenetimiOlaylar = tabloOku<ORTAM_DENETIMI_OLAYLAR>("SELECT * FROM TRACING_DB.dbo.ORTAM_DENETIMI_SENSORLER");
-            return _ortamDenetimiOlaylar;
-        }
+        public static List<CIHAZLAR> getCihazlar(int yenile) { return onbellek(ref _cihazlar, yenile, "MIROLOR_DEVICE.dbo.CIHAZLAR"); }
+        public static List<ROMORK> getRomorklar(int yenile) { return onbellek(ref _romorklar, yenile, "TRACING_DB.dbo.ROMORK"); }
+        public static List<ARAC_SEN> getAracSen(int yenile) { return onbellek(ref _aracSenler, yenile, "TRACING_DB.dbo.ARAC_SEN"); }
+        public static List<ARAC_BIO> getAracBio(int yenile) { return onbellek(ref _aracBioler, yenile, "TRACING_DB.dbo.ARAC_BIO"); }
+        public static List<ARAC_PROJELER> getAracProjeler(int yenile) { return onbellek(ref _aracProjeler, yenile, "TRACING_DB.dbo.ARAC_PROJELER"); }
+        public static List<ARAC_HIZ_LIMITLERI> getAracHizLimitleri(int yenile) { return onbellek(ref _aracHizLimitleri, yenile, "TRACING_DB.dbo.ARAC_HIZ_LIMITLERI"); }
+        public static List<ORTAM_DENETIMI_OLAYLAR> getOrtamDenetimiOlaylar() { return onbellek(ref _ortamDenetimiOlaylar, 0, "TRACING_DB.dbo.ORTAM_DENETIMI_SENSORLER"); }
 
         /// <summary>
         /// Each device has its own copy of the telltale code table, so the values the FD7D record
@@ -176,9 +140,7 @@ namespace SocketAsyncServer.dormelia
                 {
                     if (!tumu)
                         return new List<CAN_ARAC_EKRAN_GOSTERGE_KODLARI>();
-                    if (_canGostergeKodlari == null)
-                        _canGostergeKodlari = tabloOku<CAN_ARAC_EKRAN_GOSTERGE_KODLARI>("SELECT * FROM TRACING_DB.dbo.CAN_ARAC_EKRAN_GOSTERGE_KODLARI");
-                    gostergeler = _canGostergeKodlari.Select(x => new CAN_ARAC_EKRAN_GOSTERGE_KODLARI { BLOK_ID = x.BLOK_ID, STATUS_ID = x.STATUS_ID, ISO_ID = x.ISO_ID, TANIM_TR = x.TANIM_TR, TANIM_ENG = x.TANIM_ENG, IMEI = imei }).ToList();
+                    gostergeler = onbellek(ref _canGostergeKodlari, 0, "TRACING_DB.dbo.CAN_ARAC_EKRAN_GOSTERGE_KODLARI").Select(x => new CAN_ARAC_EKRAN_GOSTERGE_KODLARI { BLOK_ID = x.BLOK_ID, STATUS_ID = x.STATUS_ID, ISO_ID = x.ISO_ID, TANIM_TR = x.TANIM_TR, TANIM_ENG = x.TANIM_ENG, IMEI = imei }).ToList();
                     _cihazCanGostergeleri[imei] = gostergeler;
                 }
                 return tumu ? gostergeler : gostergeler.FindAll(x => !string.IsNullOrEmpty(x.DEGER) && x.DEGER != "000");
