@@ -1,9 +1,7 @@
 using System;
-using System.IO;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Timers;
 using SocketAsyncServer.dormelia;
 using Xunit;
 
