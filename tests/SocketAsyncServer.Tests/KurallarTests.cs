@@ -76,14 +76,15 @@ namespace SocketAsyncServer.Tests
         public void TablolarBirKezOkunurSifirdisiYenidenOkur()
         {
             SABITLER._aracDetaylar = null;
-            int once = h.Sql.Satirlar("\"table\":\"ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL\",\"params\":{}").Count;
+            const string tumTablo = "\"table\":\"ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL\",\"params\":{}";
+            int once = h.Sql.Satirlar(tumTablo).Count;
             Assert.Equal("34ABC123", SABITLER.getAracDetay(Ortam.Imei1, 0).PLAKA);
             Assert.Null(SABITLER.getAracDetay("000000000000000", 0));
-            h.Sql.Bekle(10, "\"table\":\"ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL\",\"params\":{}");
-            Assert.Equal(once + 1, h.Sql.Satirlar("\"table\":\"ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL\",\"params\":{}").Count);
+            h.Sql.Bekle(10, tumTablo);
+            Assert.Equal(once + 1, h.Sql.Satirlar(tumTablo).Count);
             SABITLER.getAracDetay(Ortam.Imei1, 1);
             System.Threading.Thread.Sleep(300);
-            Assert.Equal(once + 2, h.Sql.Satirlar("\"table\":\"ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL\",\"params\":{}").Count);
+            Assert.Equal(once + 2, h.Sql.Satirlar(tumTablo).Count);
         }
 
         [Fact]
