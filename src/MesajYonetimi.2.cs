@@ -52,13 +52,11 @@ namespace SocketAsyncServer
                             _msj.IMEI = _ime;
                             _msj.SENSOR_DEGER = _deger;
                             _msj.DURUMLAR = new dormelia.MSJ_DURUMLAR() { CEVIRIM_DISI_VERI = 0 };
-                            // Here projects run on the bare message before enrichment. The ATS
-                            // branch runs them on the enriched result instead.
-                            GetProjeler(_msj);
                             if (getMsjAracDetay(_msj) == null)
                             {
                                 return null;
                             }
+                            GetProjeler(_msj);
                             return getMsjAracDetay(_msj);
                         }
                     }

@@ -366,13 +366,11 @@ where e.SENARYO_ID = @SENARYO_ID
                             logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1} ISI_KAYBI: {2}", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID, isi_degeri));
                         }
 
-                        // The text is assembled already URL-encoded with %20 for spaces, but the
-                        // plate and the numbers are concatenated without encoding.
-                        string _sms = msj.PLAKA + "%20Plakali%20aracinizda%20" + _islem + "%20alarmi%20olusmustur%20";
+                        string _sms = msj.PLAKA + " Plakali aracinizda " + _islem + " alarmi olusmustur ";
                         if (olaylar.ISI_DEGER == 1)
-                            _sms += "Alarm%20sonlandiginda%20olusan%20isi%20farki%20" + isi_degeri;
+                            _sms += "Alarm sonlandiginda olusan isi farki " + isi_degeri;
                         else
-                            _sms += "Aracin%20isisi%20" + msj.SENSOR_DEGER;
+                            _sms += "Aracin isisi " + msj.SENSOR_DEGER;
 
                         sendSms(eylemler[i].GSM, _sms);
 
@@ -394,12 +392,12 @@ where e.SENARYO_ID = @SENARYO_ID
                             logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1} ISI_KAYBI: {2}", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID, isi_degeri));
                         }
 
-                        // The call uses the same URL-encoded text as the SMS.
-                        string _sms = msj.PLAKA + "%20Plakali%20aracinizda%20" + _islem + "%20alarmi%20olusmustur%20";
+                        // The call uses the same text as the SMS.
+                        string _sms = msj.PLAKA + " Plakali aracinizda " + _islem + " alarmi olusmustur ";
                         if (olaylar.ISI_DEGER == 1)
-                            _sms += "Alarm%20sonlandiginda%20olusan%20isi%20farki%20" + isi_degeri;
+                            _sms += "Alarm sonlandiginda olusan isi farki " + isi_degeri;
                         else
-                            _sms += "Aracin%20isisi%20" + msj.SENSOR_DEGER;
+                            _sms += "Aracin isisi " + msj.SENSOR_DEGER;
 
                         sendArama(eylemler[i].GSM, _sms);
 

@@ -310,9 +310,10 @@ namespace SocketAsyncServer.Tests
             var m = new MesajYonetimi();
             m.mesajCozumle("C;ORT;" + Ortam.Imei2 + ";9;@");
             h.Sql.Bekle(10, "ORTAM_DENETIMI_SENSORLER", "\"@ID\":5");
-            h.Gateway.Bekle(15, "\"kind\":\"sms\"", "Aracin%20isisi%209");
-            h.Gateway.Bekle(15, "\"kind\":\"call\"", "Aracin%20isisi%209");
-            h.Mail.Bekle(30, "\"t\":\"mail\"", "Aracın Isısı: 09,00 C");
+            string metin = Ortam.Plaka2 + " Plakali aracinizda isi alarmi olusmustur Aracin isisi 9";
+            h.Gateway.Bekle(15, "\"kind\":\"sms\"", "\"mesaj\":\"" + metin + "\"");
+            h.Gateway.Bekle(15, "\"kind\":\"call\"", "\"uygulama_parametre\":\"'" + metin + "'\"");
+            h.Mail.Bekle(30, "\"t\":\"mail\"", Ortam.Plaka2 + " Plakalı araçınızda, ISI alarmı oluşmuştur.", "Aracın Isısı: 09,00 C");
             Assert.NotNull(SABITLER._ortamDenetimiEylemler.Find(x => x.SENERYO_ID == 7).SON_OLAY_TARIHI);
         }
 
