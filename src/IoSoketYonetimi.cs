@@ -28,7 +28,7 @@ namespace SocketAsyncServer
         {
             var serverUri = new Uri(server);
 
-            var socket = new SocketIOClient.SocketIO(serverUri, new SocketIOClient.SocketIOOptions
+            var socket = ioSocket = new SocketIOClient.SocketIO(serverUri, new SocketIOClient.SocketIOOptions
             {
                 ConnectionTimeout = TimeSpan.FromSeconds(30),
                 Reconnection = true, 
@@ -77,7 +77,7 @@ namespace SocketAsyncServer
                 else if (msj.Substring(0, 2) == "**")
                 {
                     var arr = msj.Substring(2).Split(';');
-                    if (arr.Length > 0)
+                    if (arr.Length > 3)
                     {
                         using (var con = new System.Data.SqlClient.SqlConnection(SABITLER.ConnectionStrTracing))
                         {
@@ -97,6 +97,7 @@ end
 delete TRACING_DB.dbo.ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL where PLAKA != @PLAKA and IMEI = @IMEI
 delete TRACING_DB.dbo.ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL where PLAKA = @PLAKA and IMEI != @IMEI
 
+if not exists(select 1 from TRACING_DB.dbo.ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL g where g.PLAKA = @PLAKA and g.IMEI = @IMEI)
 insert into TRACING_DB.dbo.ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL (IMEI,PLAKA,LS_FIRMA_ID,ARACLAR_ID, YILLIK_YENILEME,KAYIT_ZAMAN, TOTAL_SECURITY_BOX) 
 values(@IMEI,@PLAKA,@LS_FIRMA_ID, (select max(g.ARACLAR_ID) + 1 from TRACING_DB.dbo.ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL g), 0, 30, @TOTAL_SECURITY_BOX)
 
@@ -116,7 +117,7 @@ VALUES
 ,null)
 end
 
-if @TOTAL_SECURITY_BOX = 1 or @TOTAL_SECURITY_BOX = 2 and not exists(select 1 from MIROLOR_DEVICE.dbo.CIHAZLAR c where c.PLAKA = @PLAKA and c.IPTAL_TARIHI is null)
+if (@TOTAL_SECURITY_BOX = 1 or @TOTAL_SECURITY_BOX = 2) and not exists(select 1 from MIROLOR_DEVICE.dbo.CIHAZLAR c where c.PLAKA = @PLAKA and c.IPTAL_TARIHI is null)
 begin
 INSERT INTO MIROLOR_DEVICE.dbo.[CIHAZLAR]([OLUSTURMA_TARIHI],[CIHAZ_ID],[CIHAZ_ADI],[PLAKA],[LS_FIRMA_ID],[CIHAZ_DEGISIMI])
 VALUES(getdate(),null,null,@PLAKA,@LS_FIRMA_ID,1)
@@ -126,7 +127,8 @@ end
 COMMIT
 END TRY
 BEGIN CATCH
-ROLLBACK
+ROLLBACK;
+THROW
 END CATCH
 ", con))
                             {
@@ -216,7 +218,7 @@ END CATCH
 
             string jsonString1= new JavaScriptSerializer().Serialize(obj1);
 
-            gonderAsync("uzakprogram", jsonString1);
+            socket.OnConnected += (sender, e) => gonderAsync("uzakprogram", jsonString1);
 
             logYonetimi.logYaz("IO Soket Başladı...");
         }
@@ -247,6 +249,7 @@ END CATCH
             try
             {
                 this.ioSocket.DisconnectAsync();
+                this.ioSocket.Dispose();
                 this.ioSocket = null;
             }
             catch { }

@@ -570,10 +570,10 @@ namespace SocketAsyncServer
                     }
                 }
 
-                // On a first sighting sKayitLog is null, so the placeholder text is used.
-                // Otherwise the address from the previous entry is assigned, and the one just
-                // looked up is stored in the dictionary for later messages.
-                mm.ADRES = sKayitLog != null ? sKayitLog.ADRES : address;
+                // On a first sighting sKayitLog is null, so the placeholder text is used. When the
+                // interval has passed, the address just looked up is assigned; otherwise the
+                // address of the previous entry.
+                mm.ADRES = sKayitLog != null && !isInsert ? sKayitLog.ADRES : address;
 
                 // A message is queued if the throttle allowed it, if the buffer is empty, if
                 // KAYIT_KONTROL forces it, if it is offline data, or if it carries a timed alarm.
@@ -630,7 +630,7 @@ namespace SocketAsyncServer
                     }
                 }
 
-                mm.ADRES = sKayitLog != null ? sKayitLog.ADRES : address;
+                mm.ADRES = sKayitLog != null && !isInsert ? sKayitLog.ADRES : address;
 
                 if (isInsert || _msj2.Count == 0 || mm.KAYIT_KONTROL || (mm.DURUMLAR != null && mm.DURUMLAR.CEVIRIM_DISI_VERI == 1) || (mm.ALM != null && mm.ALM.TARIH.HasValue))
                 {

@@ -112,18 +112,18 @@ namespace SocketAsyncServer
                         // zero, so a zero coordinate reads as YOK.
                         string msjTxt = $"KONTAK={(msj.DURUMLAR.KONTAK == 1 ? "ACIK" : "KAPALI")} | GPS={(msj.ENLEM > 0 && msj.BOYLAM > 0 ? "VAR" : "YOK")} | SENSOR={(string.IsNullOrEmpty(msj.ROMORK_ISI) ? "YOK" : $"{msj.ROMORK_ISI:0.00}")}";
                         // Runs only while the IMEI has a work order that is neither cancelled nor
-                        // closed; an existing ATS_BILGI = 1 history row is overwritten, otherwise
-                        // a new one is inserted.
+                        // closed; that order's ATS_BILGI = 1 history row is overwritten, otherwise
+                        // a new one is inserted for it.
                         string cmdText = @"
 if exists(select 1 from CREATECH_DB.dbo.IS_EMRI_KAYIT ik where ik.IPTAL_TARIHI is null and ik.IMEI = @IMEI and ik.KAPAMA_TARIHI is null)
 begin
 
 if exists(select 1 from CREATECH_DB.dbo.IS_EMRI_GECMISI ig where ig.IPTAL_TARIHI is null and ig.ATS_BILGI = 1 and 
-exists(select 1 from CREATECH_DB.dbo.IS_EMRI_KAYIT ik where ik.ID = ig.IS_EMRI_ID and ik.IPTAL_TARIHI is null and ik.IMEI = @IMEI))
+exists(select 1 from CREATECH_DB.dbo.IS_EMRI_KAYIT ik where ik.ID = ig.IS_EMRI_ID and ik.IPTAL_TARIHI is null and ik.IMEI = @IMEI and ik.KAPAMA_TARIHI is null))
 begin
 
 update CREATECH_DB.dbo.IS_EMRI_GECMISI set CREATECH_DB.dbo.IS_EMRI_GECMISI.ACIKLAMA = @MSJ where CREATECH_DB.dbo.IS_EMRI_GECMISI.ATS_BILGI = 1 and 
-exists(select 1 from CREATECH_DB.dbo.IS_EMRI_KAYIT ik where ik.ID = CREATECH_DB.dbo.IS_EMRI_GECMISI.IS_EMRI_ID and ik.IPTAL_TARIHI is null and ik.IMEI = @IMEI)
+exists(select 1 from CREATECH_DB.dbo.IS_EMRI_KAYIT ik where ik.ID = CREATECH_DB.dbo.IS_EMRI_GECMISI.IS_EMRI_ID and ik.IPTAL_TARIHI is null and ik.IMEI = @IMEI and ik.KAPAMA_TARIHI is null)
 
 end
 else
@@ -141,13 +141,13 @@ GETDATE(),
 ik.LS_FIRMA_ID
 from CREATECH_DB.dbo.IS_EMRI_KAYIT ik
 where 
-exists(select 1 from CREATECH_DB.dbo.IS_EMRI_KAYIT ik where ik.IPTAL_TARIHI is null and ik.IMEI = @IMEI)
+ik.IPTAL_TARIHI is null and ik.IMEI = @IMEI and ik.KAPAMA_TARIHI is null
 
 end
 
 end
 ";
-                        using (SqlConnection cnnn = new SqlConnection("Data Source=.;Initial Catalog=CREATECH_DB;User ID=<user>;Password=<password>"))
+                        using (SqlConnection cnnn = new SqlConnection(SABITLER.ConnectionStrTracing))
                         {
                             using (SqlCommand cmd = new SqlCommand(cmdText, cnnn))
                             {

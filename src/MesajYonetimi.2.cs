@@ -159,8 +159,9 @@ namespace SocketAsyncServer
                                 double _dVlt = Convert.ToDouble(_dataSp[7].Replace('.', ','));
 
                                 // Tank percentage = 100 × voltage / full voltage. For example, 5 V
-                                // of 10 V gives 50. Only results from 0 to 100 are stored.
-                                double _cr8DepoSeviye = Convert.ToDouble((100 * _dVlt) / _cihazlar.FULL_DEPO_VOLTAJ);
+                                // of 10 V gives 50. Only results from 0 to 100 are stored, none
+                                // without a full voltage.
+                                double _cr8DepoSeviye = _cihazlar.FULL_DEPO_VOLTAJ > 0 ? Convert.ToDouble((100 * _dVlt) / _cihazlar.FULL_DEPO_VOLTAJ) : -1;
                                 int _depo = Convert.ToInt32(Math.Round(_cr8DepoSeviye, 0));
 
                                 if (_depo >= 0 && _depo <= 100)
@@ -168,11 +169,11 @@ namespace SocketAsyncServer
                                     _si.DEPO_SEVIYE = _depo;
                                 }
 
-                                int _cr8DepoLt = Convert.ToInt32(_voltaj);
+                                int? _cr8DepoLt = dormelia.SABITLER.parsInt(_voltaj);
                                 // Litres are stored only when calibrated and within 0 to 700.
                                 if (_cihazlar != null && _cihazlar.FULL_DEPO_VOLTAJ > 0 && _cr8DepoLt >= 0 && _cr8DepoLt <= 700)
                                 {
-                                    _si.DEPO_LT = _cr8DepoLt;
+                                    _si.DEPO_LT = _cr8DepoLt.Value;
                                 }
 
                                 // The trailer code in field 11 is stored only when it exists in
@@ -265,7 +266,7 @@ namespace SocketAsyncServer
                                 });
                             }
 
-                            dormelia.ARAC_SEN _bio1 = _arac_senler.Find(x => x.NO == 1 && x.IMEI == _msj.IMEI);
+                            dormelia.ARAC_BIO _bio1 = _arac_bioler.Find(x => x.IO_NO == 1 && x.IMEI == _msj.IMEI);
                             if (_bio1 != null && !string.IsNullOrEmpty(_dataSp[9]))
                             {
                                 _ortDatas.Add(new dormelia.ORTAM_DENETIMI_SENSOR_DATA()
@@ -409,7 +410,7 @@ namespace SocketAsyncServer
                     // length len+1 yields the first len characters. For example, PROGRAM_KONTROL
                     // "12;5" is compared against "12;5" taken from "12;5;OK". Each matching reply
                     // also increments CEVAP_DENEME_SAYISI, starting from 0 when it is null.
-                    using (SqlConnection _conn = new SqlConnection("Data Source=.;Initial Catalog=MIROLOR_DEVICE;User ID=<user>;Password=<password>"))
+                    using (SqlConnection _conn = new SqlConnection(dormelia.SABITLER.ConnectionStrMirolorDevice))
                     {
                         using (SqlCommand _cmd = new SqlCommand(@"
                         update MIROLOR_DEVICE.dbo.ATS_PROGRAM_SONUC set CEVAP_TARIHI = GETDATE(), PROGRAM_CEVAP = @PROGRAM_CEVAP, SONUC_TARIHI = GETDATE(),
@@ -556,9 +557,9 @@ namespace SocketAsyncServer
                         return null;
                     }
                     // GPS index 8 zeroes both coordinates instead of decoding columns 13 to 20
-                    // (latitude) and 22 to 30 (longitude).
+                    // (latitude) and 21 to 29 (longitude).
                     _get_message._msj.ENLEM = _get_message._msj.GPS_INDEX == 8 ? 0 : dormelia.SABITLER.ConvertEnlemBoylam(_sb.ToString(13, 8));
-                    _get_message._msj.BOYLAM = _get_message._msj.GPS_INDEX == 8 ? 0 : dormelia.SABITLER.ConvertEnlemBoylam(_sb.ToString(22, 9));
+                    _get_message._msj.BOYLAM = _get_message._msj.GPS_INDEX == 8 ? 0 : dormelia.SABITLER.ConvertEnlemBoylam(_sb.ToString(21, 9));
                     // Eight hex characters become a bit string. Below, position 31 is its last
                     // character and position 0 its first. Inputs 1, 2 and 4 and the ignition bit
                     // are inverted: a "0" bit means active.
@@ -1040,6 +1041,9 @@ namespace SocketAsyncServer
                                     _okunanIndex += 6;
                                     break;
                                 case "02": //srf analog value
+                                    // A record that throws skips the rest of the block, not
+                                    // the blocks after it.
+                                    int _blokSonu = _secilenIndex;
                                     try
                                     {
                                         // Block "02" layout: code (2), record count (2 hex), then
@@ -1054,6 +1058,7 @@ namespace SocketAsyncServer
                                         // Covers the block code and the count before the first
                                         // record. Each record then adds 20.
                                         _secilenIndex += 4;
+                                        _blokSonu = _secilenIndex + 20 * _sensorSayisi.Value;
                                         // Every record is read at _okunanIndex+4, which moves by
                                         // 20 per record. This works because _okunanIndex still
                                         // points at the block code while the records follow the
@@ -1270,7 +1275,7 @@ namespace SocketAsyncServer
                                                         // ';'. The result is appended to any warnings
                                                         // already set by an earlier FD7D record.
                                                         for (int gls = 0; gls < _gostergeler.Count; ++gls) {
-                                                            _get_message._msj.CAN_ARAC_GOSTERGE_UYARILARI = _get_message._msj.CAN_ARAC_GOSTERGE_UYARILARI + (gls == 0 ? "" : ";") + _gostergeler[gls].ISO_ID + "@" + _gostergeler[gls].TANIM_TR + "@" + _gostergeler[gls].DEGER;
+                                                            _get_message._msj.CAN_ARAC_GOSTERGE_UYARILARI = _get_message._msj.CAN_ARAC_GOSTERGE_UYARILARI + (string.IsNullOrEmpty(_get_message._msj.CAN_ARAC_GOSTERGE_UYARILARI) ? "" : ";") + _gostergeler[gls].ISO_ID + "@" + _gostergeler[gls].TANIM_TR + "@" + _gostergeler[gls].DEGER;
                                                         }
                                                         break;
                                                     }
@@ -1492,7 +1497,11 @@ namespace SocketAsyncServer
                                             _secilenIndex += 20;
                                         }
                                     }
-                                    catch { }
+                                    catch (Exception ex)
+                                    {
+                                        logYonetimi.logYaz("CAN kaydı okunamadı: " + _get_message._msj.IMEI + " " + ex.Message);
+                                        _secilenIndex = _blokSonu;
+                                    }
                                     break;
                                 case "03":
                                     // personel
@@ -1514,9 +1523,9 @@ namespace SocketAsyncServer
                                     _okunanIndex += 10;
                                     _secilenIndex += 12;
                                     break;
-                                case "7": //Komene tip 
+                                case "07": //Komene tip 
                                     break;
-                                case "8": //Kutu değişim  
+                                case "08": //Kutu değişim  
                                     break;
                                 case "09": //Ext durum 
                                     _okunanIndex += 4;
@@ -1634,7 +1643,7 @@ namespace SocketAsyncServer
                                     // carries two. Any other type advances nothing, so the next
                                     // pass rereads this block.
                                     _okunanIndex += _ttpe == "01" ? 8 : _ttpe == "02" ? 14 : 0;
-                                    _secilenIndex += _ttpe == "01" ? 8 : _ttpe == "02" ? 16 : 0;
+                                    _secilenIndex += _ttpe == "01" ? 10 : _ttpe == "02" ? 16 : 0;
                                     break;
                                 case "16":
                                     // kart geçme , tek tangram 

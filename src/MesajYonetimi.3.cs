@@ -111,7 +111,7 @@ namespace SocketAsyncServer
                     {
                         _msj.TAKOGRAF_HIZ = 0;
                         _msj.CAN_HIZ = 0;
-                        _msj.TAKOGRAF_HIZ = 0;
+                        _msj.UYDUDAN_HIZ = 0;
                     }
 
                     // Only live data (not buffered offline data) gets display fields and is
@@ -119,14 +119,13 @@ namespace SocketAsyncServer
                     if (_msj.DURUMLAR != null && _msj.DURUMLAR.CEVIRIM_DISI_VERI == 0)
                     {
                         // Blue and moving arrow above 5 on satellite speed with ignition on, green
-                        // when idling with ignition on, red otherwise. Exactly 5 with ignition on
-                        // falls to the red branch because neither comparison matches it.
+                        // at 5 or less with ignition on, red otherwise.
                         if (_msj.DURUMLAR.KONTAK == 1 && _msj.UYDUDAN_HIZ.Value > 5)
                         {
                             _msj.RENK = "#3275a8";
                             _msj.YON_OK_HAREKET = 1;
                         }
-                        else if (_msj.DURUMLAR.KONTAK == 1 && _msj.UYDUDAN_HIZ.Value < 5)
+                        else if (_msj.DURUMLAR.KONTAK == 1 && _msj.UYDUDAN_HIZ.Value <= 5)
                         {
                             _msj.RENK = "#55a365";
                             _msj.YON_OK_HAREKET = 0;
@@ -171,95 +170,96 @@ namespace SocketAsyncServer
 
 
                             // Each missing CAN field takes the last stored value for the vehicle,
-                            // so the web client always sees a full set. The stored detail is
-                            // looked up again for each field rather than reusing ad.
+                            // when it still has a stored detail, so the web client sees a full
+                            // set. The stored detail is looked up again for each field rather
+                            // than reusing ad.
                             if (_msj.CAN_AKS_AGIRLIGI == null)
                             {
-                                _msj.CAN_AKS_AGIRLIGI = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_AKS_AGIRLIGI;
+                                _msj.CAN_AKS_AGIRLIGI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_AKS_AGIRLIGI;
                             }
                             if (_msj.CAN_AKTIF_VITES == null)
                             {
-                                _msj.CAN_AKTIF_VITES = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_AKTIF_VITES;
+                                _msj.CAN_AKTIF_VITES = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_AKTIF_VITES;
                             }
                             if (_msj.CAN_ANLIK_YAKIT_TUKETIMI == null)
                             {
-                                _msj.CAN_ANLIK_YAKIT_TUKETIMI = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_ANLIK_YAKIT_TUKETIMI;
+                                _msj.CAN_ANLIK_YAKIT_TUKETIMI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_ANLIK_YAKIT_TUKETIMI;
                             }
                             if (_msj.CAN_CRUISE_CONTROL_DURUMU == null)
                             {
-                                _msj.CAN_CRUISE_CONTROL_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_CRUISE_CONTROL_DURUMU;
+                                _msj.CAN_CRUISE_CONTROL_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_CRUISE_CONTROL_DURUMU;
                             }
                             if (_msj.CAN_DEBRIYAJ_DURUMU == null)
                             {
-                                _msj.CAN_DEBRIYAJ_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_DEBRIYAJ_DURUMU;
+                                _msj.CAN_DEBRIYAJ_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_DEBRIYAJ_DURUMU;
                             }
                             if (_msj.CAN_FREN_DURUMU == null)
                             {
-                                _msj.CAN_FREN_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_FREN_DURUMU;
+                                _msj.CAN_FREN_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_FREN_DURUMU;
                             }
                             if (_msj.CAN_GAZ_PEDAL_DURUMU == null)
                             {
-                                _msj.CAN_GAZ_PEDAL_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_GAZ_PEDAL_DURUMU;
+                                _msj.CAN_GAZ_PEDAL_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_GAZ_PEDAL_DURUMU;
                             }
                             if (_msj.CAN_HIZ == null)
                             {
-                                _msj.CAN_HIZ = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_HIZ;
+                                _msj.CAN_HIZ = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_HIZ;
                             }
                             if (_msj.CAN_KM == null)
                             {
-                                _msj.CAN_KM = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_KM;
+                                _msj.CAN_KM = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_KM;
                             }
                             if (_msj.CAN_MOTOR_DEVRI == null)
                             {
-                                _msj.CAN_MOTOR_DEVRI = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_MOTOR_DEVRI;
+                                _msj.CAN_MOTOR_DEVRI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_MOTOR_DEVRI;
                             }
                             if (_msj.CAN_MOTOR_ISISI == null)
                             {
-                                _msj.CAN_MOTOR_ISISI = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_MOTOR_ISISI;
+                                _msj.CAN_MOTOR_ISISI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_MOTOR_ISISI;
                             }
                             if (_msj.CAN_MOTOR_SAATI == null)
                             {
-                                _msj.CAN_MOTOR_SAATI = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_MOTOR_SAATI;
+                                _msj.CAN_MOTOR_SAATI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_MOTOR_SAATI;
                             }
                             if (_msj.CAN_MOTOR_TORK == null)
                             {
-                                _msj.CAN_MOTOR_TORK = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_MOTOR_TORK;
+                                _msj.CAN_MOTOR_TORK = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_MOTOR_TORK;
                             }
                             if (_msj.CAN_MOTOR_YUKU == null)
                             {
-                                _msj.CAN_MOTOR_YUKU = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_MOTOR_YUKU;
+                                _msj.CAN_MOTOR_YUKU = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_MOTOR_YUKU;
                             }
                             if (_msj.CAN_ORTALAMA_YAKIT_TUKETIMI == null)
                             {
-                                _msj.CAN_ORTALAMA_YAKIT_TUKETIMI = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_ORTALAMA_YAKIT_TUKETIMI;
+                                _msj.CAN_ORTALAMA_YAKIT_TUKETIMI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_ORTALAMA_YAKIT_TUKETIMI;
                             }
                             if (_msj.CAN_ORTAM_SICAKLIGI == null)
                             {
-                                _msj.CAN_ORTAM_SICAKLIGI = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_ORTAM_SICAKLIGI;
+                                _msj.CAN_ORTAM_SICAKLIGI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_ORTAM_SICAKLIGI;
                             }
                             if (_msj.CAN_PARK_FRENI_DURUMU == null)
                             {
-                                _msj.CAN_PARK_FRENI_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_PARK_FRENI_DURUMU;
+                                _msj.CAN_PARK_FRENI_DURUMU = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_PARK_FRENI_DURUMU;
                             }
                             if (_msj.CAN_SECILEN_VITES == null)
                             {
-                                _msj.CAN_SECILEN_VITES = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_SECILEN_VITES;
+                                _msj.CAN_SECILEN_VITES = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_SECILEN_VITES;
                             }
                             if (_msj.CAN_SERVISE_KALAN_MESAFE == null)
                             {
-                                _msj.CAN_SERVISE_KALAN_MESAFE = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_SERVISE_KALAN_MESAFE;
+                                _msj.CAN_SERVISE_KALAN_MESAFE = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_SERVISE_KALAN_MESAFE;
                             }
                             if (_msj.CAN_TOPLAM_BRUT_AGIRLIGI == null)
                             {
-                                _msj.CAN_TOPLAM_BRUT_AGIRLIGI = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_TOPLAM_BRUT_AGIRLIGI;
+                                _msj.CAN_TOPLAM_BRUT_AGIRLIGI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_TOPLAM_BRUT_AGIRLIGI;
                             }
                             if (_msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI == null)
                             {
-                                _msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_TOPLAM_YAKIT_TUKETIM_SAYACI;
+                                _msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI;
                             }
                             if (_msj.CAN_YAKIT_DEPO_SEVIYE == null)
                             {
-                                _msj.CAN_YAKIT_DEPO_SEVIYE = SABITLER.getAracDetay(_msj.IMEI, 0).CAN_YAKIT_DEPO_SEVIYE;
+                                _msj.CAN_YAKIT_DEPO_SEVIYE = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_YAKIT_DEPO_SEVIYE;
                             }
 
                             // When neither the device nor the stored display codes gave warnings,

@@ -9,8 +9,7 @@ namespace SocketAsyncServer
     {
         private static void sendSms(string numara, string msj)
         {
-            // Any failure, including a bad URI or an HTTP error status, is swallowed, so the
-            // caller never learns of it.
+            // Any failure, including a bad URI or an HTTP error status, is logged.
             try
             {
                 // Both values are percent-escaped so spaces, '&' or '=' in the message cannot
@@ -20,9 +19,8 @@ namespace SocketAsyncServer
                 //Create the request
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
                 request.Method = "GET";
-                // int.MaxValue makes the synchronous GetResponse wait about 24.8 days, so a silent
-                // gateway blocks the calling thread almost indefinitely.
-                request.Timeout = int.MaxValue;
+                // A silent gateway blocks the calling thread for at most 30 seconds.
+                request.Timeout = 30000;
                 request.ContentType = "application/json";
 
                 //read the response from server
@@ -36,6 +34,7 @@ namespace SocketAsyncServer
             }
             catch (Exception ex)
             {
+                logYonetimi.logYaz($"sendSms HATA: {ex.Message}");
             }
         }
 
@@ -50,7 +49,7 @@ namespace SocketAsyncServer
                 //Create the request
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
                 request.Method = "GET";
-                request.Timeout = int.MaxValue;
+                request.Timeout = 30000;
                 request.ContentType = "application/json";
 
                 //read the response from server
@@ -62,6 +61,7 @@ namespace SocketAsyncServer
             }
             catch (Exception ex)
             {
+                logYonetimi.logYaz($"sendArama HATA: {ex.Message}");
             }
         }
 

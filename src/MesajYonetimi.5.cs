@@ -238,20 +238,20 @@ namespace SocketAsyncServer
                 // interval.
                 ORTAM_DENETIMI_OLAYLAR olay = SABITLER._ortamDenetimiEylemler.Find(x => x.SENERYO_ID == olaylar.SENERYO_ID);
                 if (olay == null)
-                    setOrtamdenetimiEylemKaydet(olaylar, arsiv, msj);
+                    return setOrtamdenetimiEylemKaydet(olaylar, arsiv, msj);
                 else
                 {
                     // An action repeats only after OLAY_TEKRAR_ZAMANI minutes have passed since
                     // the last recorded event for the scenario. Example: last event 10:00 with a
                     // value of 15 means readings before 10:15 are only logged.
                     if (DateTime.Now > olay.SON_OLAY_TARIHI.Value.AddMinutes(olaylar.OLAY_TEKRAR_ZAMANI))
-                        setOrtamdenetimiEylemKaydet(olaylar, arsiv, msj);
+                        return setOrtamdenetimiEylemKaydet(olaylar, arsiv, msj);
                     else
                         logYonetimi.logYaz(string.Format("Eylem tekrar zamanı bekleniyor, IMEI: {0} SENSOR: {1}", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID));
                 }
 
-                // Returns true both when the action was recorded and when it was skipped for the
-                // repeat interval. In either case the caller removes the pending entry.
+                // Returns true when the action was skipped for the repeat interval, and the
+                // result of the recording otherwise. On true the caller removes the pending entry.
                 return true;
             }
             catch
@@ -291,7 +291,7 @@ namespace SocketAsyncServer
                 SABITLER._ortamDenetimiEylemler.Add(olaylar);
 
                 List<KULLANICILAR> eylemler = new List<KULLANICILAR>();
-                using (SqlConnection conn = new SqlConnection("Data Source=.;Initial Catalog=TRACING_DB;User ID=<DB_USER>;Password=<DB_PASSWORD>"))
+                using (SqlConnection conn = new SqlConnection(SABITLER.ConnectionStrTracing))
                 {
                     using (SqlCommand comm = new SqlCommand(@"
 
@@ -359,9 +359,9 @@ where e.SENARYO_ID = @SENARYO_ID
                         if (olaylar.ISI_DEGER == 1)
                         {
                             // The value is the difference between the current reading and the
-                            // reading stored when the pending condition was first seen. This needs
-                            // a non-null arsiv, which only the delayed path supplies.
-                            isi_degeri = string.Format("{0:00.00}", (msj.SENSOR_DEGER - arsiv.ISI_DEGER)) + " C";
+                            // reading stored when the pending condition was first seen. Without a
+                            // delay there is no stored reading and the difference is zero.
+                            isi_degeri = string.Format("{0:00.00}", (msj.SENSOR_DEGER - (arsiv != null ? arsiv.ISI_DEGER : msj.SENSOR_DEGER))) + " C";
 
                             logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1} ISI_KAYBI: {2}", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID, isi_degeri));
                         }
@@ -388,7 +388,7 @@ where e.SENARYO_ID = @SENARYO_ID
                         string isi_degeri = string.Empty;
                         if (olaylar.ISI_DEGER == 1)
                         {
-                            isi_degeri = string.Format("{0:00.00}", (msj.SENSOR_DEGER - arsiv.ISI_DEGER)) + " C";
+                            isi_degeri = string.Format("{0:00.00}", (msj.SENSOR_DEGER - (arsiv != null ? arsiv.ISI_DEGER : msj.SENSOR_DEGER))) + " C";
                             logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1} ISI_KAYBI: {2}", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID, isi_degeri));
                         }
 

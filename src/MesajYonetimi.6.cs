@@ -9,8 +9,8 @@ namespace SocketAsyncServer
        /// <summary>
        /// Converts one raw reading into display strings for the named module. Each string is
        /// formatted with two decimals, and the array length is fixed per module: two, four, two and
-       /// four values. 999 marks a frame that was missing or failed the header or length check, and
-       /// an unknown module name returns null, so callers must handle null.
+       /// four values. 999 marks a frame that was missing, non-numeric or failed the header or length
+       /// check, and an unknown module name returns null, so callers must handle null.
        /// </summary>
        private MODUL_DATA getModulData(string modul,string _data)
         {
@@ -20,7 +20,7 @@ namespace SocketAsyncServer
               
                 case "MODUL_0":
                        MODUL_DATA sensor0=new MODUL_DATA();
-                    if (!string.IsNullOrEmpty(_data) && _data.Split(';') != null && _data.Split(';').Length>=2)
+                    if (!string.IsNullOrEmpty(_data) && _data.Split(';') != null && _data.Split(';').Length>=2 && SABITLER.parsDouble(_data.Split(';')[0]) != null && SABITLER.parsDouble(_data.Split(';')[1]) != null)
                     {
                         // Find returns the first table row whose REFERANS is at least the reading,
                         // so the table order decides which row matches; a reading above every

@@ -28,10 +28,10 @@ namespace SocketAsyncServer
                 if (at != null)
                 {
                     var timeSpan = (DateTime.Now - at.BASLANGIC_TARIHI.Value);
-                    // An open episode is kept for 2 minutes at most. Past that, while the speed is
-                    // still over the limit, it is dropped without being written, and the next
-                    // speeding message starts a new episode.
-                    if (timeSpan.TotalMinutes >= 2)
+                    // An open episode older than 2 minutes whose trail is too sparse to be written
+                    // (see the points × 4 rule below) is dropped without being written, and the
+                    // next speeding message starts a new episode. A dense one goes on.
+                    if (timeSpan.TotalMinutes >= 2 && at.GPS.Split('@').Count() * 4 <= timeSpan.TotalSeconds)
                     {
                         // This removes every entry with this IMEI and key, closed ones included,
                         // not just the open one that was found.

@@ -28,12 +28,12 @@ namespace SocketAsyncServer
                 for (int i = 0; i < sckts.Count; i++)
                 {
                     // Every field used further down must be present on both messages. The guard
-                    // also requires current speed >= hizP, so a vehicle that has braked to below
-                    // hizP is never flagged. Previous DURUMLAR is dereferenced in the GPS string
-                    // but is not checked here.
+                    // also requires previous speed >= hizP, so braking from hizP or more is
+                    // flagged whatever speed it ends at. A missing previous DURUMLAR leaves the
+                    // ignition empty in the GPS string.
                     if (sckts[i].MSJ_ONCEKI != null && sckts[i].MSJ_ONCEKI.G_X.HasValue && sckts[i].MSJ_ONCEKI.G_Y.HasValue && sckts[i].MSJ_ONCEKI.G_Z.HasValue &&
                         msj.G_X.HasValue && msj.G_Y.HasValue && msj.G_Z.HasValue && msj.UYDUDAN_HIZ.HasValue && msj.TARIH_SAAT_SUNUCU.HasValue && sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.HasValue &&
-                        msj.ENLEM.HasValue && msj.BOYLAM.HasValue && msj.LS_FIRMA_ID.HasValue && sckts[i].MSJ_ONCEKI.ENLEM.HasValue && sckts[i].MSJ_ONCEKI.BOYLAM.HasValue && msj.UYDUDAN_HIZ >= hizP && msj.DURUMLAR != null && msj.YON.HasValue)
+                        msj.ENLEM.HasValue && msj.BOYLAM.HasValue && msj.LS_FIRMA_ID.HasValue && sckts[i].MSJ_ONCEKI.ENLEM.HasValue && sckts[i].MSJ_ONCEKI.BOYLAM.HasValue && sckts[i].MSJ_ONCEKI.UYDUDAN_HIZ >= hizP && msj.DURUMLAR != null && msj.YON.HasValue)
                     {
                         // Only X and Y are summed; Z must be present on both messages but never
                         // enters the difference. Example: previous X=3,Y=4 (sum 7), current
@@ -42,8 +42,8 @@ namespace SocketAsyncServer
                         var odeme_gforce_esitsizlik = Math.Abs(odeme_gforce_toplam - (msj.G_X.Value + msj.G_Y.Value));
                         // Previous speed minus current, so this is positive only when the vehicle
                         // slowed down. Example: 90 then 60 gives 30, and with hizP=25 the speed
-                        // test passes. The previous speed is read with .Value but is not among the
-                        // HasValue checks above, so a null previous speed throws here.
+                        // test passes. The guard's "previous speed >= hizP" fails for a null
+                        // previous speed, so .Value is safe here.
                         var hizca_esitsizlik = sckts[i].MSJ_ONCEKI.UYDUDAN_HIZ.Value - msj.UYDUDAN_HIZ.Value;
                         // Uses server receive times, not device times, so the 5 second window
                         // measures arrival spacing. A negative span from out-of-order arrival
@@ -51,7 +51,7 @@ namespace SocketAsyncServer
                         var gecen_sure = msj.TARIH_SAAT_SUNUCU.Value - sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.Value;
                         // All three tests must hold: speed drop above hizP, X+Y change above
                         // gForce, and fewer than 5 seconds between messages. hizP is also the
-                        // minimum current speed required by the guard above.
+                        // minimum previous speed required by the guard above.
                         if ((hizca_esitsizlik > hizP) && (odeme_gforce_esitsizlik > gForce) && (5 > gecen_sure.TotalSeconds))
                         {
                             // Set before the inserts, so the flag stays set even if a database
@@ -207,7 +207,7 @@ namespace SocketAsyncServer
                                     // Number formatting follows the thread culture, so decimal
                                     // separators may vary.
                                     cmd.Parameters.Add(new SqlParameter("@GPS", string.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}#{7}", string.Format("{0:0.00000000}", sckts[i].MSJ_ONCEKI.ENLEM.Value), string.Format("{0:0.00000000}", sckts[i].MSJ_ONCEKI.BOYLAM.Value),
-                                        sckts[i].MSJ_ONCEKI.UYDUDAN_HIZ, sckts[i].MSJ_ONCEKI.YON, sckts[i].MSJ_ONCEKI.ADRES, sckts[i].MSJ_ONCEKI.DURUMLAR.KONTAK, sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.Value.ToString("yyyy-MM-dd HH:mm:ss"),
+                                        sckts[i].MSJ_ONCEKI.UYDUDAN_HIZ, sckts[i].MSJ_ONCEKI.YON, sckts[i].MSJ_ONCEKI.ADRES, sckts[i].MSJ_ONCEKI.DURUMLAR?.KONTAK, sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.Value.ToString("yyyy-MM-dd HH:mm:ss"),
                                         sckts[i].MSJ_ONCEKI.G_X.ToString() + ";" + sckts[i].MSJ_ONCEKI.G_Y.ToString() + ";" + sckts[i].MSJ_ONCEKI.G_Z.ToString()) + "@" + string.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}#{7}", string.Format("{0:0.00000000}", msj.ENLEM.Value), string.Format("{0:0.00000000}", msj.BOYLAM.Value),
                                         msj.UYDUDAN_HIZ, msj.YON, msj.ADRES, msj.DURUMLAR.KONTAK, msj.TARIH_SAAT_SUNUCU.Value.ToString("yyyy-MM-dd HH:mm:ss"), msj.G_X.HasValue && msj.G_Y.HasValue && msj.G_Z.HasValue ? msj.G_X.ToString() + ";" + msj.G_Y.ToString() + ";" + msj.G_Z.ToString() : "0;0;0")));
                                     c.Open();
@@ -233,17 +233,16 @@ namespace SocketAsyncServer
             {
                 for (int i = 0; i < sckts.Count; i++)
                 {
-                    // Same presence checks as the braking check. Current speed >= hizP is also
+                    // Same presence checks as the braking check, but current speed >= hizP is
                     // required here, so an acceleration that ends below hizP is never flagged.
-                    if (sckts[i].MSJ_ONCEKI != null && sckts[i].MSJ_ONCEKI.G_X.HasValue && sckts[i].MSJ_ONCEKI.G_Y.HasValue && sckts[i].MSJ_ONCEKI.G_Z.HasValue &&
+                    if (sckts[i].MSJ_ONCEKI != null && sckts[i].MSJ_ONCEKI.UYDUDAN_HIZ.HasValue && sckts[i].MSJ_ONCEKI.G_X.HasValue && sckts[i].MSJ_ONCEKI.G_Y.HasValue && sckts[i].MSJ_ONCEKI.G_Z.HasValue &&
                         msj.G_X.HasValue && msj.G_Y.HasValue && msj.G_Z.HasValue && msj.UYDUDAN_HIZ.HasValue && msj.TARIH_SAAT_SUNUCU.HasValue && sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.HasValue &&
                         msj.ENLEM.HasValue && msj.BOYLAM.HasValue && msj.LS_FIRMA_ID.HasValue && sckts[i].MSJ_ONCEKI.ENLEM.HasValue && sckts[i].MSJ_ONCEKI.BOYLAM.HasValue && msj.UYDUDAN_HIZ >= hizP && msj.DURUMLAR != null && msj.YON.HasValue)
                     {
                         var odeme_gforce_toplam = sckts[i].MSJ_ONCEKI.G_X.Value + sckts[i].MSJ_ONCEKI.G_Y.Value;
                         var odeme_gforce_esitsizlik = Math.Abs(odeme_gforce_toplam - (msj.G_X.Value + msj.G_Y.Value));
                         // Current speed minus previous, positive only on a speed increase.
-                        // Example: 40 then 75 gives 35. As in the braking check, previous speed is
-                        // not null-checked.
+                        // Example: 40 then 75 gives 35.
                         var hizca_esitsizlik = msj.UYDUDAN_HIZ.Value - sckts[i].MSJ_ONCEKI.UYDUDAN_HIZ.Value;
                         var gecen_sure = msj.TARIH_SAAT_SUNUCU.Value - sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.Value;
                         // The same three thresholds as braking: speed rise above hizP, X+Y change
@@ -390,7 +389,7 @@ namespace SocketAsyncServer
                                     // Same "prev@curr" GPS layout as the braking record, so
                                     // readers of ALARM_KAYIT can parse either type the same way.
                                     cmd.Parameters.Add(new SqlParameter("@GPS", string.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}#{7}", string.Format("{0:0.00000000}", sckts[i].MSJ_ONCEKI.ENLEM.Value), string.Format("{0:0.00000000}", sckts[i].MSJ_ONCEKI.BOYLAM.Value),
-                                        sckts[i].MSJ_ONCEKI.UYDUDAN_HIZ, sckts[i].MSJ_ONCEKI.YON, sckts[i].MSJ_ONCEKI.ADRES, sckts[i].MSJ_ONCEKI.DURUMLAR.KONTAK, sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.Value.ToString("yyyy-MM-dd HH:mm:ss"),
+                                        sckts[i].MSJ_ONCEKI.UYDUDAN_HIZ, sckts[i].MSJ_ONCEKI.YON, sckts[i].MSJ_ONCEKI.ADRES, sckts[i].MSJ_ONCEKI.DURUMLAR?.KONTAK, sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.Value.ToString("yyyy-MM-dd HH:mm:ss"),
                                         sckts[i].MSJ_ONCEKI.G_X.ToString() + ";" + sckts[i].MSJ_ONCEKI.G_Y.ToString() + ";" + sckts[i].MSJ_ONCEKI.G_Z.ToString()) + "@" + string.Format("{0}#{1}#{2}#{3}#{4}#{5}#{6}#{7}", string.Format("{0:0.00000000}", msj.ENLEM.Value), string.Format("{0:0.00000000}", msj.BOYLAM.Value),
                                         msj.UYDUDAN_HIZ, msj.YON, msj.ADRES, msj.DURUMLAR.KONTAK, msj.TARIH_SAAT_SUNUCU.Value.ToString("yyyy-MM-dd HH:mm:ss"), msj.G_X.HasValue && msj.G_Y.HasValue && msj.G_Z.HasValue ? msj.G_X.ToString() + ";" + msj.G_Y.ToString() + ";" + msj.G_Z.ToString() : "0;0;0")));
                                     c.Open();

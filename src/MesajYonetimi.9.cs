@@ -69,9 +69,9 @@ namespace SocketAsyncServer
                     if (t.TotalSeconds > 30)
                     {
                         logYonetimi.logYaz("TimeSpan t = DateTime.Now - SABITLER.soketKontrol.Value t.TotalSeconds > 30: " + SABITLER.soketKontrol.Value.ToString("dd.MM.yyyy HH:mm:ss"));
-                        // The old socket is dropped and the thread waits one second before a new
-                        // one is built. Only the reference is replaced here, and nothing in this
-                        // method closes the old instance.
+                        // The old socket is closed and dropped, and the thread waits one second
+                        // before a new one is built.
+                        _ioSoket.SoketKapat();
                         _ioSoket = null;
                         Thread.Sleep(1000);
                         _ioSoket = new IoSoketYonetimi(SABITLER.IoSoketAdresi);
@@ -257,8 +257,7 @@ namespace SocketAsyncServer
                 if (!string.IsNullOrEmpty(SABITLER.consolProgram))
                 {
                     // The console command must have the form "imei|program". Without a '|',
-                    // reading pr[1] throws, the error is logged, and the command is not cleared,
-                    // so it is tried again on the next run.
+                    // reading pr[1] throws, and the error is logged and the command cleared.
                     string[] pr = SABITLER.consolProgram.Split('|');
                     string imei = pr[0];
                     string program = pr[1];
@@ -278,6 +277,7 @@ namespace SocketAsyncServer
             }
             catch (Exception ex)
             {
+                SABITLER.consolProgram = string.Empty;
                 logYonetimi.logYaz(string.Format("Programlama hata oluştu. {0}", ex.Message));
             }
             finally
@@ -445,7 +445,7 @@ order by aps.ATS_PROGRAM_TALEP_ID
                                         {
                                             conUpdate.Open();
                                             using (SqlCommand cmdUpdate = new SqlCommand(
-    @"UPDATE MIROLOR_DEVICE.dbo.ATS_PROGRAM_SONUC SET GONDERIM_DENEME_TARIHI = null, GONDERIM_SAYISI = null, CEVAP_DENEME_TARIHI = null, CEVAP_DENEME_SAYISI = null, SONUC_TARIHI = null, GONDERIM_TEKRAR_DENEME = isnull(GONDERIM_TEKRAR_DENEME,0) + 1 WHERE ID = @ID", conUpdate))
+    @"UPDATE MIROLOR_DEVICE.dbo.ATS_PROGRAM_SONUC SET GONDERIM_TARIHI = null, GONDERIM_DENEME_TARIHI = null, GONDERIM_SAYISI = null, CEVAP_DENEME_TARIHI = null, CEVAP_DENEME_SAYISI = null, SONUC_TARIHI = null, GONDERIM_TEKRAR_DENEME = isnull(GONDERIM_TEKRAR_DENEME,0) + 1 WHERE ID = @ID", conUpdate))
                                             {
                                                 cmdUpdate.Parameters.Add(new SqlParameter("@ID", lstPrograms[i].ID));
                                                 cmdUpdate.ExecuteNonQuery();
@@ -458,7 +458,7 @@ order by aps.ATS_PROGRAM_TALEP_ID
                                     // and the restart count is above 10. A row with
                                     // GONDERIM_TEKRAR_DENEME from 0 through 10 is restarted, which
                                     // allows up to 11 cycles.
-                                    if (lstPrograms[i].CEVAP_DENEME_SAYISI >= 20 && lstPrograms[i].GONDERIM_TEKRAR_DENEME > 10)
+                                    else if (lstPrograms[i].CEVAP_DENEME_SAYISI >= 20 && lstPrograms[i].GONDERIM_TEKRAR_DENEME > 10)
                                     {
                                         //Güncelleme sayısı 20 geçtiyse sonlandır
                                         using (SqlConnection conUpdate = new SqlConnection(SABITLER.ConnectionStrMirolorDevice))
@@ -590,8 +590,7 @@ and not exists(select 1 from TRACING_DB.dbo.ARAC_TAKIP_GELEN_MESAJLAR_GUNCEL g w
                     {
                         // The device row, the work order history row and, for project 5009, the
                         // two project rows are written together or not at all. An error is rolled
-                        // back inside SQL and does not reach this code, so the caller still treats
-                        // the unit as registered.
+                        // back inside SQL and thrown on to the catch below.
                         using (SqlCommand cmdUpdate = new SqlCommand(
 @"
 BEGIN TRANSACTION
@@ -615,7 +614,8 @@ end
 COMMIT
 END TRY
 BEGIN CATCH
-ROLLBACK
+ROLLBACK;
+THROW
 END CATCH
 ", conUpdate))
                         {
@@ -631,9 +631,9 @@ END CATCH
                         conUpdate.Close();
                     }
 
-                    // This runs after every execute, whether or not the SQL transaction committed.
-                    // An exception here or in the loop ends the remaining units for this run, and
-                    // the next run selects them again.
+                    // This runs only after the SQL transaction committed. An exception here or in
+                    // the loop ends the remaining units for this run, and the next run selects them
+                    // again.
                     SABITLER.getYeniCihaz(lst_iscihaz[i].IMEI);
                         logYonetimi.logYaz(string.Format("{0} Plaka tanımlandı", lst_iscihaz[i].PLAKA));
                 }

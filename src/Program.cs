@@ -44,6 +44,9 @@ namespace SocketAsyncServer
                 try
                 {
                     string str = Console.ReadLine();
+                    // Closed stdin: no more commands, the server goes on running.
+                    if (str == null)
+                        System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
 
 
 

@@ -57,6 +57,7 @@ namespace SocketAsyncServer
                 webSocket.Close();
                 webSocket.Disconnect();
                 webSocket = null;
+                baglimi = false;
             }
             catch
             {

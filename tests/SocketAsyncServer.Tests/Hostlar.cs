@@ -53,6 +53,8 @@ namespace SocketAsyncServer.Tests
 
         public void Yaz(string satir) { p.StandardInput.WriteLine(satir); p.StandardInput.Flush(); }
 
+        public void GirdiKapat() => p.StandardInput.Close();
+
         public bool Bitti(int saniye) => p.WaitForExit(saniye * 1000);
 
         public void Dispose() { try { if (!p.HasExited) p.Kill(); } catch { } }
@@ -91,6 +93,8 @@ namespace SocketAsyncServer.Tests
             Web.Bekle(20, "listen");
             Gateway.Bekle(20, "listen");
             Mail.Bekle(30, "listen");
+            // Tests run before the stand-ins may have failed to connect; a pool keeps that error a while.
+            System.Data.SqlClient.SqlConnection.ClearAllPools();
         }
 
         public void Dispose()

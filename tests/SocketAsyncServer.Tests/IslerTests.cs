@@ -77,11 +77,18 @@ namespace SocketAsyncServer.Tests
         {
             int port = Surec.BosPort();
             int once = h.Web.Satirlar("\"connect\"").Count;
+            int baslama = h.Web.Satirlar("SOKET Yeniden Başladı...").Count;
             using (Surec s = Sunucu(port))
             using (var c = new TcpClient("127.0.0.1", port))
             {
+                // A closed stdin ends the console commands, not the server.
+                int satir = s.Satirlar("").Count;
+                s.GirdiKapat();
+                Thread.Sleep(500);
+                Assert.True(s.Satirlar("").Count - satir < 20);
                 Assert.True(c.Connected);
                 Kadar(() => h.Web.Satirlar("\"connect\"").Count > once);
+                Kadar(() => h.Web.Satirlar("SOKET Yeniden Başladı...").Count > baslama);
                 Thread.Sleep(500);
                 h.Web.Yaz("uzakprogram $$");
                 s.Bekle(10, "SOKET 5sn içinde resetlenecek...");
@@ -125,6 +132,11 @@ namespace SocketAsyncServer.Tests
                 string satir = h.Web.Bekle(10, "\"event\":\"mesaj\"", Ortam.Plaka1);
                 Assert.Contains("#3275a8", satir);
                 Assert.Contains("UYDUDAN_HIZ\\\":100,", satir);
+
+                MSJ sonraki = m.mesajCozumle(Ortam.L(Ortam.Imei1, knot: 81));
+                SABITLER._aracDetaylar.Clear(); // the stored detail is gone meanwhile: the message still goes out
+                m.msjCozumle(sonraki, "127.0.0.1", null);
+                h.Web.Bekle(10, "\"event\":\"mesaj\"", Ortam.Plaka1, "UYDUDAN_HIZ\\\":150,");
             }
             finally { m._ioSoket.SoketKapat(); }
         }
@@ -225,11 +237,13 @@ namespace SocketAsyncServer.Tests
                 Assert.Same(eski, m._ioSoket);
 
                 SABITLER.soketKontrol = DateTime.Now.AddSeconds(-31);
+                int kopma = h.Web.Satirlar("\"disconnect\"").Count;
                 int once = h.Web.Satirlar("\"connect\"").Count;
                 Ortam.Cagir(m, "timerSoketKontrol_Elapsed", null, null);
                 Kadar(() => h.Web.Satirlar("\"connect\"").Count > once);
                 Thread.Sleep(500);
                 Assert.NotSame(eski, m._ioSoket);
+                Assert.True(h.Web.Satirlar("\"disconnect\"").Count > kopma, "eski baglanti kapanmadi");
                 Assert.Null(SABITLER.soketKontrol);
                 Assert.Equal(1, SABITLER._ioSoketHataSayisi);
                 Assert.NotNull(SABITLER._ioSoketHataSonZamani);
@@ -270,6 +284,7 @@ namespace SocketAsyncServer.Tests
             Thread.Sleep(20);
             m.setMsjData(msj);
             Assert.Equal("Taksim Meydanı, Beyoğlu, İstanbul", SABITLER._soketKayitLog[Ortam.Imei2].ADRES);
+            Assert.Equal("Taksim Meydanı, Beyoğlu, İstanbul", msj.ADRES);
         }
 
         [Fact]
@@ -292,12 +307,14 @@ namespace SocketAsyncServer.Tests
         {
             SABITLER._aracHizLimitleri.Add(new ARAC_HIZ_LIMITLERI { ALARM_TIPI = "HIZ_IHLALI", IMEI = Ortam.Imei1, HIZ_LIMITI = 90, SURE = 1 });
             var m = new MesajYonetimi();
-            for (int i = 0; i < 21; i++)
+            for (int i = 0; i < 32; i++)
                 Assert.True(m.mesajCozumle(Ortam.L(Ortam.Imei1, knot: 60)).KAYIT_KONTROL);
             ALARM_TAKIP at = SABITLER._alarmTakip.Find(x => x.IMEI == Ortam.Imei1);
             Assert.Null(at.BITIS_TARIHI);
             Assert.Equal(111, at.EN_COK_HIZ);
-            Thread.Sleep(1100);
+            // Speeding that goes on past two minutes, with a point every 4 s or less, stays one episode.
+            at.BASLANGIC_TARIHI = DateTime.Now.AddMinutes(-2);
+            m.mesajCozumle(Ortam.L(Ortam.Imei1, knot: 60));
             m.mesajCozumle(Ortam.L(Ortam.Imei1, knot: 30));
             Assert.NotNull(at.BITIS_TARIHI);
             h.Sql.Bekle(10, "ALARM_TESPITLERI", Ortam.Imei1);
@@ -315,6 +332,12 @@ namespace SocketAsyncServer.Tests
             h.Gateway.Bekle(15, "\"kind\":\"call\"", "\"uygulama_parametre\":\"'" + metin + "'\"");
             h.Mail.Bekle(30, "\"t\":\"mail\"", Ortam.Plaka2 + " Plakalı araçınızda, ISI alarmı oluşmuştur.", "Aracın Isısı: 09,00 C");
             Assert.NotNull(SABITLER._ortamDenetimiEylemler.Find(x => x.SENERYO_ID == 7).SON_OLAY_TARIHI);
+
+            // Without a delay there is no first reading, so a rule reporting the difference sends zero.
+            SABITLER._ortamDenetimiEylemler.Clear();
+            SABITLER._ortamDenetimiOlaylar[0].ISI_DEGER = 1;
+            m.mesajCozumle("C;ORT;" + Ortam.Imei2 + ";10;@");
+            h.Gateway.Bekle(15, "\"kind\":\"sms\"", "Alarm sonlandiginda olusan isi farki 00,00 C");
         }
 
         [Fact]

@@ -55,15 +55,19 @@ namespace SocketAsyncServer.Tests
         }
 
         [Theory]
-        [InlineData("ANI_FREN", 60, 27, true)]
-        [InlineData("ANI_FREN", 60, 50, false)]     // the drop is within the rule
-        [InlineData("ANI_HIZLANMA", 27, 60, true)]
-        [InlineData("ANI_HIZLANMA", 60, 27, false)] // a drop is no acceleration
-        public void GKuvvetliHizDegisimiAlarmVerir(string tip, int oncekiKnot, int knot, bool alarm)
+        [InlineData("ANI_FREN", 60, 27, false, true)]
+        [InlineData("ANI_FREN", 60, 50, false, false)]     // the drop is within the rule
+        [InlineData("ANI_FREN", 60, 5, false, true)]       // braking to below the rule's speed
+        [InlineData("ANI_FREN", 60, 27, true, true)]       // previous message without status
+        [InlineData("ANI_HIZLANMA", 27, 60, false, true)]
+        [InlineData("ANI_HIZLANMA", 27, 60, true, true)]
+        [InlineData("ANI_HIZLANMA", 60, 27, false, false)] // a drop is no acceleration
+        public void GKuvvetliHizDegisimiAlarmVerir(string tip, int oncekiKnot, int knot, bool oncekiDurumsuz, bool alarm)
         {
             SABITLER._aracHizLimitleri.Add(new ARAC_HIZ_LIMITLERI { ALARM_TIPI = tip, ARAC_SINIFI = 1, HIZ_LIMITI = 20, SURE = 5, G_FORCE = 5 });
             var m = new MesajYonetimi();
             MSJ onceki = m.mesajCozumle(Ortam.L(Ortam.Imei1, knot: oncekiKnot, ekler: "11030400"));
+            if (oncekiDurumsuz) onceki.DURUMLAR = null;
             SABITLER._sockets.Add(new GelenSocketInfo { IMEI = Ortam.Imei1, MSJ_ONCEKI = onceki });
             int once = h.Sql.Satirlar(tip).Count;
             MSJ msj = m.mesajCozumle(Ortam.L(Ortam.Imei1, knot: knot, ekler: "110F0F00"));

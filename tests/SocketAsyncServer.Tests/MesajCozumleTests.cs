@@ -39,8 +39,8 @@ namespace SocketAsyncServer.Tests
         // Expected: GIRIS_1..5, KONTAK, CEVIRIM_DISI_VERI, CIKIS_1..3, HIZ_SINIRIN_UZERINDE,
         // AKU_BAGLANTISI_KESIK, MAKSIMUM_DURAKLAMA_DEVAM_EDIYOR.
         [Theory]
-        [InlineData("0000000", "1101010000000")] // all bits 0: inputs 1, 2, 4 and ignition active
-        [InlineData("00C12AF", "0010101101100")] // bits 12, 13, 19, 22, 24, 26, 28..31 set
+        [InlineData("00000000", "1101010000000")] // all bits 0: inputs 1, 2, 4 and ignition active
+        [InlineData("000C12AF", "0010101101100")] // bits 12, 13, 19, 22, 24, 26, 28..31 set
         public void DurumBitleri_TersGirislerKontakVeCevrimDisi(string durum, string beklenen)
         {
             Ortam.Sifirla();
@@ -71,6 +71,7 @@ namespace SocketAsyncServer.Tests
         [InlineData("000", "")]                                       // blocks start at 54
         [InlineData("017", "ABCD")]                                   // event 23 skips 4
         [InlineData("000", "09ABCD")]                                 // an "09" block first
+        [InlineData("000", "15" + "01" + "00" + "03E8")]              // an analog block of type "01" first
         [InlineData("018", "01" + "0000000000000000000000000000")]   // event 24, reason "01", skips 30
         public void Bloklar_TransparanVeriSonrasiIkiBlokDogruOkunur(string olay, string onEk)
         {
@@ -138,6 +139,10 @@ namespace SocketAsyncServer.Tests
             Assert.All(SABITLER._canGostergeKodlari, x => Assert.Null(x.DEGER)); // the device has its own copy
             Assert.Contains("101@G1@001", m.CAN_ARAC_GOSTERGE_UYARILARI.Split(';'));
             Assert.Contains("115@G15@100", m.CAN_ARAC_GOSTERGE_UYARILARI.Split(';'));
+
+            // a telltale missing from the table: the blocks after the record are still read
+            SABITLER._canGostergeKodlari.RemoveAll(x => x.STATUS_ID == 15);
+            Assert.Equal(9, Coz(Ortam.L(imei: Ortam.Imei2, ekler: "02" + "01" + "FD7D" + "1123000000000045" + "0E09")).UYDU_SAYISI);
         }
 
         // Result: driver 1 / driver 2 driving-time state, driver 1 / 2 work state, cards 1 / 2,
@@ -153,6 +158,15 @@ namespace SocketAsyncServer.Tests
                 m.TAKOGRAF_SURUCU_1_CALISMA_DURUMU, m.TAKOGRAF_SURUCU_2_CALISMA_DURUMU, m.TAKOGRAF_SURUCU_1_KART,
                 m.TAKOGRAF_SURUCU_2_KART, m.TAKOGRAF_HIZ, m.TAKOGRAF_YON, m.TAKOGRAF_PERFORMANS, m.TAKOGRAF_ALARM,
                 m.TAKOGRAF_HIZ_IHLALI, m.TAKOGRAF_ARAC_HAREKETI));
+        }
+
+        [Fact]
+        public void ModulData_SayiOlmayanOkuma999Verir()
+        {
+            var y = new MesajYonetimi();
+            y._analogSensorTablo.Add(new ANALOG_SENSOR_TABLO { REFERANS = 100, DEGER = 20 });
+            var d = (MODUL_DATA)Ortam.Cagir(y, "getModulData", "MODUL_0", "5;");
+            Assert.Equal(new[] { string.Format("{0:0.00}", 999), string.Format("{0:0.00}", 999) }, d.SEN);
         }
 
         [Theory]
@@ -215,20 +229,22 @@ namespace SocketAsyncServer.Tests
         }
 
         [Theory]
-        // temperature, volts, full-tank litres, trailer code, input 0, input 1 →
+        // temperature, volts, full-tank volts and litres, trailer code, input 0, input 1 →
         // stored temperature, tank %, litres, trailer code/plate, first two BIO slots
-        [InlineData("-100", "10", 700, "R1", "0", "1", -100, 100, 700, "R1/34R0001", "11")]  // all at the upper/lower edge
-        [InlineData("100", "0", 400, "R9", "1", "0", 100, 0, 0, "ESKI/", "00")]             // zero tank, unknown trailer
-        [InlineData("100.5", "10.1", 7000, "R1", "1", "1", 7, 33, 44, "R1/34R0001", "01")]  // 100.5°, 101 %, 7070 L: old values kept
-        [InlineData("-100.5", "9", 800, "R1", "0", "0", 7, 90, 44, "R1/34R0001", "10")]     // 720 L: old litres kept, 90 % stored
-        public void Ato_SinirlarIcindekiDegerlerSoketeYazilir(string isi, string volt, double fullLt, string romork,
+        [InlineData("-100", "10", 10, 700, "R1", "0", "1", -100, 100, 700, "R1/34R0001", "11")]  // all at the upper/lower edge
+        [InlineData("100", "0", 10, 400, "R9", "1", "0", 100, 0, 0, "ESKI/", "00")]             // zero tank, unknown trailer
+        [InlineData("100.5", "10.1", 10, 7000, "R1", "1", "1", 7, 33, 44, "R1/34R0001", "01")]  // 100.5°, 101 %, 7070 L: old values kept
+        [InlineData("-100.5", "9", 10, 800, "R1", "0", "0", 7, 90, 44, "R1/34R0001", "10")]     // 720 L: old litres kept, 90 % stored
+        [InlineData("5", "10.1", 0, 400, "R1", "0", "1", 5, 33, 44, "R1/34R0001", "11")]        // no full voltage: old tank values kept
+        public void Ato_SinirlarIcindekiDegerlerSoketeYazilir(string isi, string volt, double fullVolt, double fullLt, string romork,
             string giris0, string giris1, double isiBek, int seviyeBek, int ltBek, string romorkBek, string bioBek)
         {
             Ortam.Sifirla();
             using (var c = new Ortam.SoketCifti())
             {
-                SABITLER._cihazlar.Add(new CIHAZLAR { CIHAZ_ID = Ortam.Imei1, PLAKA = Ortam.Plaka1, FULL_DEPO_VOLTAJ = 10, FULL_DEPO_LT = fullLt });
+                SABITLER._cihazlar.Add(new CIHAZLAR { CIHAZ_ID = Ortam.Imei1, PLAKA = Ortam.Plaka1, FULL_DEPO_VOLTAJ = fullVolt, FULL_DEPO_LT = fullLt });
                 SABITLER._romorklar.Add(new ROMORK { KODU = "R1", PLAKA = "34R0001" });
+                SABITLER._aracBioler.Add(new ARAC_BIO { IMEI = Ortam.Imei1, IO_NO = 1, ADI = "KAPI" });
                 var si = new GelenSocketInfo { IMEI = Ortam.Imei1, PLAKA = Ortam.Plaka1, SOCKET = c.Sunucu, MSJ = new MSJ(),
                     ROMORK_SICAKLIK = 7, DEPO_SEVIYE = 33, DEPO_LT = 44, ROMORK_KODU = "ESKI" };
                 SABITLER._sockets.Add(si);
@@ -244,6 +260,7 @@ namespace SocketAsyncServer.Tests
                 Assert.Equal(romorkBek, si.ROMORK_KODU + "/" + si.ROMORK_PLAKA);
                 Assert.Equal(bioBek + new string('0', 62), m.BIO);
                 Assert.Equal(msj, si.MSJ.TRANSPARAN_DATA);
+                Assert.Equal(double.Parse(giris1), m.ORT_DATA.Single(x => x.SENSOR_ADI == "KAPI").SENSOR_DEGER); // I/O 1 is read as is
                 Assert.Equal("ok", c.Oku(2));
             }
         }

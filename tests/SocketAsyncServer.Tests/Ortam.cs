@@ -53,14 +53,12 @@ namespace SocketAsyncServer.Tests
 
         /// <summary>
         /// An "@L" message: "@L;01" + IMEI (raw 5..19) + ";0" + payload (raw 22..) + "!". Payload:
-        /// date 0..11, GPS index 12, latitude 13..20, column 21 (not read), longitude 22..30, status
-        /// 30..37, speed 38..41, km 42..47, heading 48..50, event 51..53, optional blocks from 54.
-        /// The parser reads column 30 both as the last longitude digit and as the first status hex
-        /// digit, so durum gives only status hex digits 1..7 and digit 0 is the "5" of the longitude.
+        /// date 0..11, GPS index 12, latitude 13..20, longitude 21..29, status 30..37 (durum, 8 hex
+        /// digits), speed 38..41, km 42..47, heading 48..50, event 51..53, optional blocks from 54.
         /// </summary>
-        public static string L(string imei = Imei1, string tarih = "150324103045", string durum = "0000000", string olay = "000", string ekler = "", int knot = 54)
+        public static string L(string imei = Imei1, string tarih = "150324103045", string durum = "00000000", string olay = "000", string ekler = "", int knot = 54)
         {
-            string yuk = tarih + "4" + "41012345" + "0" + "02859876" + "5" + durum + knot.ToString("X4") + "0003E8" + "0B4" + olay + ekler;
+            string yuk = tarih + "4" + "41012345" + "028598765" + durum + knot.ToString("X4") + "0003E8" + "0B4" + olay + ekler;
             return "@L;01" + imei + ";0" + yuk + "!";
         }
 
