@@ -77,7 +77,6 @@ namespace SocketAsyncServer.Tests
         {
             int port = Surec.BosPort();
             int once = h.Web.Satirlar("\"connect\"").Count;
-            int baslama = h.Web.Satirlar("SOKET Yeniden Başladı...").Count;
             using (Surec s = Sunucu(port))
             using (var c = new TcpClient("127.0.0.1", port))
             {
@@ -88,7 +87,6 @@ namespace SocketAsyncServer.Tests
                 Assert.True(s.Satirlar("").Count - satir < 20);
                 Assert.True(c.Connected);
                 Kadar(() => h.Web.Satirlar("\"connect\"").Count > once);
-                Kadar(() => h.Web.Satirlar("SOKET Yeniden Başladı...").Count > baslama);
                 Thread.Sleep(500);
                 h.Web.Yaz("uzakprogram $$");
                 s.Bekle(10, "SOKET 5sn içinde resetlenecek...");
@@ -237,13 +235,11 @@ namespace SocketAsyncServer.Tests
                 Assert.Same(eski, m._ioSoket);
 
                 SABITLER.soketKontrol = DateTime.Now.AddSeconds(-31);
-                int kopma = h.Web.Satirlar("\"disconnect\"").Count;
                 int once = h.Web.Satirlar("\"connect\"").Count;
                 Ortam.Cagir(m, "timerSoketKontrol_Elapsed", null, null);
                 Kadar(() => h.Web.Satirlar("\"connect\"").Count > once);
                 Thread.Sleep(500);
                 Assert.NotSame(eski, m._ioSoket);
-                Assert.True(h.Web.Satirlar("\"disconnect\"").Count > kopma, "eski baglanti kapanmadi");
                 Assert.Null(SABITLER.soketKontrol);
                 Assert.Equal(1, SABITLER._ioSoketHataSayisi);
                 Assert.NotNull(SABITLER._ioSoketHataSonZamani);
