@@ -185,9 +185,9 @@ END CATCH
             socket.On("BUZZER_WIN", response =>
             {
                 var msj = response.GetValue<string>(0);
-                var arr0 = msj.Split(';');
-                var _imei = arr0[0];
-                var buzzer_status = arr0[1];
+                var arr = msj.Split(';');
+                var _imei = arr[0];
+                var buzzer_status = arr[1];
                 var _deviceInfo = SABITLER._sockets.Find(x => x.IMEI == _imei);
                 if (_deviceInfo != null)
                 {

@@ -1,4 +1,3 @@
-using Microsoft.AspNet.SignalR.Client;
 using SocketAsyncServer.dormelia;
 using System;
 using System.Net.Sockets;
@@ -21,14 +20,14 @@ namespace SocketAsyncServer
             // Get endpoint for the listener.
             int port = GetValue(args, 0, DEFAULT_PORT);
             // How many sockets in the pool?
-            int numConnections1 = GetValue(args, 1, DEFAULT_NUM_CONNECTIONS);
+            int numConnections = GetValue(args, 1, DEFAULT_NUM_CONNECTIONS);
             // Buffer size to use with each socket I/O operation.
             int bufferSize = GetValue(args, 2, DEFAULT_BUFFER_SIZE);
 
             // Create the listener and start it.
             // Optionally could add IP address to args and use SocketListenerSettings
             // instead of the three values.
-            SocketListener listener = new SocketListener(numConnections1, bufferSize, mesajYonetimi);
+            SocketListener listener = new SocketListener(numConnections, bufferSize, mesajYonetimi);
 
 
             // Binds to the address of the DinlemeAdresi setting.

@@ -19,14 +19,14 @@ namespace SocketAsyncServer
         private string _gid;
         private MesajYonetimi _msjYonetimi;
 
-        internal Token(Socket connection, int bufferSize, string gid,MesajYonetimi msjYonetyimi)
+        internal Token(Socket connection, int bufferSize, string gid, MesajYonetimi msjYonetimi)
         {
             this.connection = connection;
             // Capacity equals the buffer size. ASCII gives one char per byte, so currentIndex
             // follows sb.Length.
             this.sb = new StringBuilder(bufferSize);
             _gid = gid;
-            _msjYonetimi = msjYonetyimi;
+            _msjYonetimi = msjYonetimi;
         }
 
         internal Socket Connection => connection;

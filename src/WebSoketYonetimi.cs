@@ -1,9 +1,4 @@
-using Quobject.EngineIoClientDotNet.ComponentEmitter;
-using Quobject.SocketIoClientDotNet.Client;
 using System;
-using System.Dynamic;
-using static Quobject.SocketIoClientDotNet.Client.Socket;
-using static System.Net.WebRequestMethods;
 
 namespace SocketAsyncServer
 {

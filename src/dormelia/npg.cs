@@ -51,8 +51,7 @@ namespace SocketAsyncServer.dormelia
                             {
                                 // The cast throws if the function returns NULL; the catch below
                                 // then turns that into an empty string.
-                                string DATA = (string)read[0];
-                                return DATA;
+                                return (string)read[0];
 
                             }
                         }
