@@ -54,23 +54,10 @@ namespace SocketAsyncServer
     }
 
     /// <summary>
-    /// The "@L" message being parsed, and the match of its device's live socket.
-    /// </summary>
-    internal class MesajYonetimi_get_message
-    {
-        public MSJ _msj;
-
-        public bool SoketEslesiyor(GelenSocketInfo soket)
-        {
-            return soket.IMEI == _msj.IMEI;
-        }
-    }
-
-    /// <summary>
     /// Finds the telltales of one FMS "FD7D" block. Byte 1 carries the block id and telltale 1,
     /// each later byte n the telltales 2n-2 (low bits) and 2n-1.
     /// </summary>
-    internal class MesajYonetimi_GetCanGosterge
+    internal class CanGostergeBlogu
     {
         public int _blokId;
 

@@ -37,9 +37,9 @@ namespace SocketAsyncServer
                         // skips the branch and ends with a null result.
                         if (dormelia.SABITLER.parsDouble(_dataSp[3]) != null)
                         {
-                            string _ime = _dataSp[2];
+                            string _imei = _dataSp[2];
                             double _deger = Convert.ToDouble(_dataSp[3].Replace('.', ','));
-                            if (!dormelia.SABITLER.IsNumeric(_ime))
+                            if (!dormelia.SABITLER.IsNumeric(_imei))
                             {
                                 return null;
                             }
@@ -49,7 +49,7 @@ namespace SocketAsyncServer
                             }
                             _msj.MESAJ_KODU = "CREA_ORT";
                             _msj.TARIH_SAAT_SUNUCU = DateTime.Now;
-                            _msj.IMEI = _ime;
+                            _msj.IMEI = _imei;
                             _msj.SENSOR_DEGER = _deger;
                             _msj.DURUMLAR = new dormelia.MSJ_DURUMLAR() { CEVIRIM_DISI_VERI = 0 };
                             if (getMsjAracDetay(_msj) == null)
@@ -62,7 +62,7 @@ namespace SocketAsyncServer
                     }
                     else if (_dataSp[1] == "ATS")
                     {
-                        string _ime = _dataSp[2];
+                        string _imei = _dataSp[2];
                         string[] _datas = _dataSp[3].Split('#');
                         if (_dataSp[4] != "@")
                         {
@@ -72,7 +72,7 @@ namespace SocketAsyncServer
                         _msj.TARIH_SAAT_SUNUCU = DateTime.Now;
                         _msj.ENLEM = Convert.ToDouble(_datas[0].Replace('.', ','));
                         _msj.BOYLAM = Convert.ToDouble(_datas[1].Replace('.', ','));
-                        _msj.IMEI = _ime;
+                        _msj.IMEI = _imei;
                         // Ignition is taken as sent. Input 1 is inverted, so a device value of 1
                         // is stored as 0.
                         _msj.DURUMLAR = new dormelia.MSJ_DURUMLAR() { CEVIRIM_DISI_VERI = 0, KONTAK = Convert.ToInt32(_datas[2]), GIRIS_1=(Convert.ToInt32(_datas[3])==1 ? 0:1) };
@@ -96,13 +96,13 @@ namespace SocketAsyncServer
                             logYonetimi.logYaz("@ yok");
                             return null;
                         }
-                        string _ime = _dataSp[2];
-                        _msj.IMEI = _ime;
+                        string _imei = _dataSp[2];
+                        _msj.IMEI = _imei;
                         // Sixty-four "0" characters, one per digital I/O slot. SetBIO below
                         // overwrites slots 0 and 1.
                         _msj.BIO = "0000000000000000000000000000000000000000000000000000000000000000";
                         _msj.MESAJ_KODU = "ATO";
-                        _msj.PLAKA = _ime;
+                        _msj.PLAKA = _imei;
 
                         List<dormelia.ARAC_SEN> _arac_senler = dormelia.SABITLER.getAracSen(0);
                         if (_arac_senler != null)
@@ -122,7 +122,7 @@ namespace SocketAsyncServer
                             }
                         }
 
-                        dormelia.CIHAZLAR _cihazlar = dormelia.SABITLER.getCihazlar(0).Find(x => x.CIHAZ_ID == _ime);
+                        dormelia.CIHAZLAR _cihazlar = dormelia.SABITLER.getCihazlar(0).Find(x => x.CIHAZ_ID == _imei);
                         string _voltaj = "";
                         // With both full-tank calibration values set, the tank voltage in field 7
                         // is converted to litres. Otherwise the raw voltage text is passed on.
@@ -132,7 +132,7 @@ namespace SocketAsyncServer
                             // Litres = full litres × voltage / full voltage. For example, 400 L at
                             // 10 V with a reading of 5 V gives 200, which is rounded to a whole
                             // number.
-                            double _aracLt = Convert.ToDouble((_cihazlar.FULL_DEPO_LT * _aracVlt) / _cihazlar.FULL_DEPO_VOLTAJ);
+                            double _aracLt = (_cihazlar.FULL_DEPO_LT * _aracVlt) / _cihazlar.FULL_DEPO_VOLTAJ;
                             double _aracLtYuvarlanmis = Math.Round(_aracLt, 0);
                             _voltaj = _aracLtYuvarlanmis.ToString();
                         }
@@ -161,7 +161,7 @@ namespace SocketAsyncServer
                                 // Tank percentage = 100 × voltage / full voltage. For example, 5 V
                                 // of 10 V gives 50. Only results from 0 to 100 are stored, none
                                 // without a full voltage.
-                                double _cr8DepoSeviye = _cihazlar.FULL_DEPO_VOLTAJ > 0 ? Convert.ToDouble((100 * _dVlt) / _cihazlar.FULL_DEPO_VOLTAJ) : -1;
+                                double _cr8DepoSeviye = _cihazlar.FULL_DEPO_VOLTAJ > 0 ? (100 * _dVlt) / _cihazlar.FULL_DEPO_VOLTAJ : -1;
                                 int _depo = Convert.ToInt32(Math.Round(_cr8DepoSeviye, 0));
 
                                 if (_depo >= 0 && _depo <= 100)
@@ -344,7 +344,6 @@ namespace SocketAsyncServer
                     string[] _dataSp = msj.Split(';');
                     // The IMEI is the first 15 characters of field 1.
                     string _gelenIMEI = _dataSp[1].Substring(0, 15);
-                    string _bitYer = _sbuf.ToString(_sbuf.Length - 5, 4);
 
                     // Every programming reply except "@T" is written to the log.
                     if (_mesajTipi2 != "@T")
@@ -441,12 +440,12 @@ namespace SocketAsyncServer
                         if (dormelia.SABITLER.atsProgramlamaImei == _gelenIMEI)
                         {
                           
-                            dormelia.ATS_PROGRAMLAMA_DB _aTS_PROGRAMLAMA_DB = new dormelia.ATS_PROGRAMLAMA_DB();
-                            _aTS_PROGRAMLAMA_DB.TUR = "PRG";
-                            _aTS_PROGRAMLAMA_DB.PROGRAM_SONUC = msj;
+                            dormelia.ATS_PROGRAMLAMA_DB _atsProgramlama = new dormelia.ATS_PROGRAMLAMA_DB();
+                            _atsProgramlama.TUR = "PRG";
+                            _atsProgramlama.PROGRAM_SONUC = msj;
 
                             JavaScriptSerializer _jSerializer = new JavaScriptSerializer();
-                            string _jsonData = _jSerializer.Serialize(_aTS_PROGRAMLAMA_DB);
+                            string _jsonData = _jSerializer.Serialize(_atsProgramlama);
 
                             sendIoSoket(_jsonData, "uzakprogram");
 
@@ -515,8 +514,6 @@ namespace SocketAsyncServer
                 }
                 else if (_mesajTipi2 == "@L")
                 {
-                    MesajYonetimi_get_message _get_message = new MesajYonetimi_get_message();
-                    string _alinanMesaj = _sbuf.ToString(1, _sbuf.Length - 2);
                     // The payload starts at raw column 22 and excludes the final character. A
                     // 100-character message therefore yields a 77-character payload.
                     int? _mesajLength = _sbuf.Length - 23; //tektaş library min 0 verdiği için 
@@ -527,77 +524,77 @@ namespace SocketAsyncServer
                     // All later column offsets (0 to 53 for the header, 54 onward for blocks) are
                     // relative to this payload, not to the raw buffer.
                     StringBuilder _sb = new StringBuilder(_sbuf.ToString(22, _mesajLength.Value), _mesajLength.Value);
-                    _get_message._msj = new dormelia.MSJ();
-                    _get_message._msj.UYDU_SAYISI = 0;
+                    dormelia.MSJ _msj = new dormelia.MSJ();
+                    _msj.UYDU_SAYISI = 0;
                     // The IMEI occupies raw columns 5 to 19. It must be all digits, otherwise the
                     // message is rejected.
-                    _get_message._msj.IMEI = _sbuf.ToString(5, 15);
-                    if (!dormelia.SABITLER.IsNumeric(_get_message._msj.IMEI))
+                    _msj.IMEI = _sbuf.ToString(5, 15);
+                    if (!dormelia.SABITLER.IsNumeric(_msj.IMEI))
                     {
                         return null;
                     }
-                    _get_message._msj.BIO = "0000000000000000000000000000000000000000000000000000000000000000";
+                    _msj.BIO = "0000000000000000000000000000000000000000000000000000000000000000";
                     // The device sends ddMMyyHHmmss in payload columns 0 to 11, and this is
                     // reordered to "20yy.MM.dd HH:mm:ss". For example, "150324103045" becomes
                     // "2024.03.15 10:30:45". A null result means parsing failed and the message is
                     // dropped.
-                    _get_message._msj.TARIH_SAAT_CIHAZ = dormelia.SABITLER.parsDatetime("20" + _sb.ToString(4, 2) + "." + _sb.ToString(2, 2) + "." + _sb.ToString(0, 2) + " " + _sb.ToString(6, 2) + ":" + _sb.ToString(8, 2) + ":" + _sb.ToString(10, 2));
-                    if (_get_message._msj.TARIH_SAAT_CIHAZ == null)
+                    _msj.TARIH_SAAT_CIHAZ = dormelia.SABITLER.parsDatetime("20" + _sb.ToString(4, 2) + "." + _sb.ToString(2, 2) + "." + _sb.ToString(0, 2) + " " + _sb.ToString(6, 2) + ":" + _sb.ToString(8, 2) + ":" + _sb.ToString(10, 2));
+                    if (_msj.TARIH_SAAT_CIHAZ == null)
                     {
                         return null;
                     }
                     // A fixed three hours is added to the device time. No time zone rule is
                     // applied here.
-                    _get_message._msj.TARIH_SAAT_CIHAZ = _get_message._msj.TARIH_SAAT_CIHAZ.Value.AddHours(3);
-                    _get_message._msj.MESAJ_KODU = "L";
-                    _get_message._msj.TARIH_SAAT_SUNUCU = DateTime.Now;
-                    _get_message._msj.GPS_INDEX = dormelia.SABITLER.parsInt(_sb.ToString(12, 1));
-                    if (_get_message._msj.GPS_INDEX == null)
+                    _msj.TARIH_SAAT_CIHAZ = _msj.TARIH_SAAT_CIHAZ.Value.AddHours(3);
+                    _msj.MESAJ_KODU = "L";
+                    _msj.TARIH_SAAT_SUNUCU = DateTime.Now;
+                    _msj.GPS_INDEX = dormelia.SABITLER.parsInt(_sb.ToString(12, 1));
+                    if (_msj.GPS_INDEX == null)
                     {
                         return null;
                     }
                     // GPS index 8 zeroes both coordinates instead of decoding columns 13 to 20
                     // (latitude) and 21 to 29 (longitude).
-                    _get_message._msj.ENLEM = _get_message._msj.GPS_INDEX == 8 ? 0 : dormelia.SABITLER.ConvertEnlemBoylam(_sb.ToString(13, 8));
-                    _get_message._msj.BOYLAM = _get_message._msj.GPS_INDEX == 8 ? 0 : dormelia.SABITLER.ConvertEnlemBoylam(_sb.ToString(21, 9));
+                    _msj.ENLEM = _msj.GPS_INDEX == 8 ? 0 : dormelia.SABITLER.ConvertEnlemBoylam(_sb.ToString(13, 8));
+                    _msj.BOYLAM = _msj.GPS_INDEX == 8 ? 0 : dormelia.SABITLER.ConvertEnlemBoylam(_sb.ToString(21, 9));
                     // Eight hex characters become a bit string. Below, position 31 is its last
                     // character and position 0 its first. Inputs 1, 2 and 4 and the ignition bit
                     // are inverted: a "0" bit means active.
-                    _get_message._msj.DURUM_BILGISI = dormelia.SABITLER.ConvertHexToBinary(_sb.ToString(30, 8));
-                    _get_message._msj.RF_KART_ID = "0";
-                    _get_message._msj.DURUMLAR = new dormelia.MSJ_DURUMLAR()
+                    _msj.DURUM_BILGISI = dormelia.SABITLER.ConvertHexToBinary(_sb.ToString(30, 8));
+                    _msj.RF_KART_ID = "0";
+                    _msj.DURUMLAR = new dormelia.MSJ_DURUMLAR()
                     {
-                        GIRIS_1 = _get_message._msj.DURUM_BILGISI.Substring(31, 1) == "0" ? 1 : 0,
-                        GIRIS_2 = _get_message._msj.DURUM_BILGISI.Substring(30, 1) == "0" ? 1 : 0,
-                        GIRIS_3 = _get_message._msj.DURUM_BILGISI.Substring(29, 1) == "1" ? 1 : 0,
-                        GIRIS_4 = _get_message._msj.DURUM_BILGISI.Substring(13, 1) == "0" ? 1 : 0,
-                        GIRIS_5 = _get_message._msj.DURUM_BILGISI.Substring(12, 1) == "1" ? 1 : 0,
-                        CIKIS_1 = _get_message._msj.DURUM_BILGISI.Substring(26, 1) == "1" ? 1 : 0,
-                        CIKIS_2 = _get_message._msj.DURUM_BILGISI.Substring(25, 1) == "1" ? 1 : 0,
-                        CIKIS_3 = _get_message._msj.DURUM_BILGISI.Substring(24, 1) == "1" ? 1 : 0,
-                        CEVIRIM_DISI_VERI = _get_message._msj.DURUM_BILGISI.Substring(19, 1) == "1" ? 1 : 0,
-                        KONTAK = _get_message._msj.DURUM_BILGISI.Substring(28, 1) == "1" ? 0 : 1,
-                        MAKSIMUM_DURAKLAMA_DEVAM_EDIYOR = _get_message._msj.DURUM_BILGISI.Substring(16, 1) == "0" ? 0 : 1,
-                        AKU_BAGLANTISI_KESIK = _get_message._msj.DURUM_BILGISI.Substring(27, 1) == "1" ? 1 : 0,
-                        HIZ_SINIRIN_UZERINDE = _get_message._msj.DURUM_BILGISI.Substring(22, 1) == "1" ? 1 : 0,
+                        GIRIS_1 = _msj.DURUM_BILGISI.Substring(31, 1) == "0" ? 1 : 0,
+                        GIRIS_2 = _msj.DURUM_BILGISI.Substring(30, 1) == "0" ? 1 : 0,
+                        GIRIS_3 = _msj.DURUM_BILGISI.Substring(29, 1) == "1" ? 1 : 0,
+                        GIRIS_4 = _msj.DURUM_BILGISI.Substring(13, 1) == "0" ? 1 : 0,
+                        GIRIS_5 = _msj.DURUM_BILGISI.Substring(12, 1) == "1" ? 1 : 0,
+                        CIKIS_1 = _msj.DURUM_BILGISI.Substring(26, 1) == "1" ? 1 : 0,
+                        CIKIS_2 = _msj.DURUM_BILGISI.Substring(25, 1) == "1" ? 1 : 0,
+                        CIKIS_3 = _msj.DURUM_BILGISI.Substring(24, 1) == "1" ? 1 : 0,
+                        CEVIRIM_DISI_VERI = _msj.DURUM_BILGISI.Substring(19, 1) == "1" ? 1 : 0,
+                        KONTAK = _msj.DURUM_BILGISI.Substring(28, 1) == "1" ? 0 : 1,
+                        MAKSIMUM_DURAKLAMA_DEVAM_EDIYOR = _msj.DURUM_BILGISI.Substring(16, 1) == "0" ? 0 : 1,
+                        AKU_BAGLANTISI_KESIK = _msj.DURUM_BILGISI.Substring(27, 1) == "1" ? 1 : 0,
+                        HIZ_SINIRIN_UZERINDE = _msj.DURUM_BILGISI.Substring(22, 1) == "1" ? 1 : 0,
                     };
-                    _get_message._msj.UYDUDAN_HIZ = dormelia.SABITLER.ConvertHizKmSaat(_sb.ToString(38, 4));
-                    if (_get_message._msj.UYDUDAN_HIZ == null)
+                    _msj.UYDUDAN_HIZ = dormelia.SABITLER.ConvertHizKmSaat(_sb.ToString(38, 4));
+                    if (_msj.UYDUDAN_HIZ == null)
                     {
                         return null;
                     }
-                    int? _toplamKmReady = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(42, 6));
-                    if (_toplamKmReady == null)
+                    int? _toplamKmHam = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(42, 6));
+                    if (_toplamKmHam == null)
                     {
                         return null;
                     }
                     // The raw odometer count is scaled by 0.11575, and Convert.ToInt32 rounds half
                     // to even. For example, raw 1000 gives 115.75, which becomes 116.
-                    _get_message._msj.UYDUDAN_TOPLAM_KM = Convert.ToInt32(_toplamKmReady.Value * 0.11575);
+                    _msj.UYDUDAN_TOPLAM_KM = Convert.ToInt32(_toplamKmHam.Value * 0.11575);
                     // Heading comes from 3 hex characters at columns 48 to 50. For example, "0B4"
                     // gives 180.
-                    _get_message._msj.YON = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(48, 3));
-                    if (_get_message._msj.YON == null)
+                    _msj.YON = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(48, 3));
+                    if (_msj.YON == null)
                     {
                         return null;
                     }
@@ -605,49 +602,49 @@ namespace SocketAsyncServer
 
                     // Every tachograph field starts as undefined or -1. This lets clients tell "no
                     // FE6C record in this message" from a real zero state.
-                    _get_message._msj.TAKOGRAF_ALARM = dormelia.TAKOGRAF_ALARM.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_ARAC_HAREKETI = dormelia.TAKOGRAF_ARAC_HAREKETI.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_YON = dormelia.TAKOGRAF_YON.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_HIZ = -1;
-                    _get_message._msj.TAKOGRAF_HIZ_IHLALI = dormelia.TAKOGRAF_HIZ_IHLALI.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_KULLANIM_HATA_BILGI = dormelia.TAKOGRAF_KULLANIM_HATA_BILGI.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_PERFORMANS = dormelia.TAKOGRAF_PERFORMANS.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_SURUCU_1_KART = dormelia.TAKOGRAF_SURUCU_1_KART.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_SURUCU_2_KART = dormelia.TAKOGRAF_SURUCU_2_KART.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.TANIMSIZ;
-                    _get_message._msj.TAKOGRAF_SURUCU_NUMARASI = "";
+                    _msj.TAKOGRAF_ALARM = dormelia.TAKOGRAF_ALARM.TANIMSIZ;
+                    _msj.TAKOGRAF_ARAC_HAREKETI = dormelia.TAKOGRAF_ARAC_HAREKETI.TANIMSIZ;
+                    _msj.TAKOGRAF_YON = dormelia.TAKOGRAF_YON.TANIMSIZ;
+                    _msj.TAKOGRAF_HIZ = -1;
+                    _msj.TAKOGRAF_HIZ_IHLALI = dormelia.TAKOGRAF_HIZ_IHLALI.TANIMSIZ;
+                    _msj.TAKOGRAF_KULLANIM_HATA_BILGI = dormelia.TAKOGRAF_KULLANIM_HATA_BILGI.TANIMSIZ;
+                    _msj.TAKOGRAF_PERFORMANS = dormelia.TAKOGRAF_PERFORMANS.TANIMSIZ;
+                    _msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.TANIMSIZ;
+                    _msj.TAKOGRAF_SURUCU_1_KART = dormelia.TAKOGRAF_SURUCU_1_KART.TANIMSIZ;
+                    _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.TANIMSIZ;
+                    _msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.TANIMSIZ;
+                    _msj.TAKOGRAF_SURUCU_2_KART = dormelia.TAKOGRAF_SURUCU_2_KART.TANIMSIZ;
+                    _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.TANIMSIZ;
+                    _msj.TAKOGRAF_SURUCU_NUMARASI = "";
 
                     // Copies trailer temperature, tank level, litres and trailer code cached on
                     // the live socket entry. These values are filled in earlier by "ATO" messages
                     // for the same plate. Litres are copied only when positive, so a zero reading
                     // keeps LT_TAKIP unset.
-                    dormelia.GelenSocketInfo _soket = dormelia.SABITLER._sockets.Find(_get_message.SoketEslesiyor);
+                    dormelia.GelenSocketInfo _soket = dormelia.SABITLER._sockets.Find(x => x.IMEI == _msj.IMEI);
                     if (_soket != null)
                     {
-                        _get_message._msj.SENSOR_DEGER = _soket.ROMORK_SICAKLIK;
-                        _get_message._msj.ISI_TAKIP = 1;
-                        _get_message._msj.CAN_YAKIT_DEPO_SEVIYE = _soket.DEPO_SEVIYE;
-                        _get_message._msj.ROMORK_ISI = _soket.ROMORK_SICAKLIK.ToString();
-                        _get_message._msj.ROMORK_ISI_KONTROL = _soket.ROMORK_ISI_KONTROL;
+                        _msj.SENSOR_DEGER = _soket.ROMORK_SICAKLIK;
+                        _msj.ISI_TAKIP = 1;
+                        _msj.CAN_YAKIT_DEPO_SEVIYE = _soket.DEPO_SEVIYE;
+                        _msj.ROMORK_ISI = _soket.ROMORK_SICAKLIK.ToString();
+                        _msj.ROMORK_ISI_KONTROL = _soket.ROMORK_ISI_KONTROL;
                         if (_soket.DEPO_LT > 0)
                         {
-                            _get_message._msj.DEPO_LT = _soket.DEPO_LT;
-                            _get_message._msj.LT_TAKIP = 1;
+                            _msj.DEPO_LT = _soket.DEPO_LT;
+                            _msj.LT_TAKIP = 1;
                         }
-                        _get_message._msj.ROMORK_KODU = _soket.ROMORK_KODU;
-                        _get_message._msj.ROMORK_PLAKA = _soket.ROMORK_PLAKA;
+                        _msj.ROMORK_KODU = _soket.ROMORK_KODU;
+                        _msj.ROMORK_PLAKA = _soket.ROMORK_PLAKA;
                     }
 
                     // Supply voltage is reported as a constant "24". Nothing in this message
                     // carries it.
-                    _get_message._msj.BESLEME_VOLTAJ = "24";
+                    _msj.BESLEME_VOLTAJ = "24";
                     // Event code: 3 hex characters at payload columns 51 to 53. For example, "00C"
                     // gives 12, the ignition-on alarm. A value of 0 skips the switch.
-                    int? _gonderilenIndexCount = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(51, 3));
-                    if (_gonderilenIndexCount == null)
+                    int? _olayKodu = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(51, 3));
+                    if (_olayKodu == null)
                     {
                         return null;
                     }
@@ -655,9 +652,9 @@ namespace SocketAsyncServer
                     // The event code decides how many characters sit before the first optional
                     // block. Codes that only set an alarm leave the offset at 0. Codes 1, 43, 44,
                     // 46, 65 and any code not listed also keep the initial 0.
-                    if (_gonderilenIndexCount != 0)
+                    if (_olayKodu != 0)
                     {
-                        switch (_gonderilenIndexCount.Value)
+                        switch (_olayKodu.Value)
                         {
                             case 1:
                                 // NMEA cümleleri non fix event
@@ -674,23 +671,23 @@ namespace SocketAsyncServer
                                 _secilenIndex = _sb.Length - 54;
                                 break;
                             case 3:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "HIZ_IHLALI_1", GRUP_TANIMI = "Hız%20ihlali", KODU = "003", ACIKLAMA = "Hizlimiti için sürücü uyarıldı", DATA = _get_message._msj.UYDUDAN_HIZ + "" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "HIZ_IHLALI_1", GRUP_TANIMI = "Hız%20ihlali", KODU = "003", ACIKLAMA = "Hizlimiti için sürücü uyarıldı", DATA = _msj.UYDUDAN_HIZ + "" };
                                 _secilenIndex = 0;
                                 break;
                             case 4:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "004", ACIKLAMA = "Maksimum Duraklama Zamanı Aşıldı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "004", ACIKLAMA = "Maksimum Duraklama Zamanı Aşıldı" };
                                 _secilenIndex = 0;
                                 break;
                             case 5:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "005", ACIKLAMA = "Hızlanma Sınırı Aşıldı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "005", ACIKLAMA = "Hızlanma Sınırı Aşıldı" };
                                 _secilenIndex = 0;
                                 break;
                             case 6:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "006", ACIKLAMA = "Yavaşlama Sınırı Aşıldı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "006", ACIKLAMA = "Yavaşlama Sınırı Aşıldı" };
                                 _secilenIndex = 0;
                                 break;
                             case 7:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "007", ACIKLAMA = "Akü Bağlantısı Kesildi" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "007", ACIKLAMA = "Akü Bağlantısı Kesildi" };
                                 _secilenIndex = 0;
                                 break;
                             case 8:
@@ -708,11 +705,11 @@ namespace SocketAsyncServer
                                 _secilenIndex = 0;
                                 break;
                             case 12:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "KONTAK_ACILDI", GRUP_TANIMI = "Kontak%20açıldı", KODU = "012", ACIKLAMA = "Kontak Açıldı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "KONTAK_ACILDI", GRUP_TANIMI = "Kontak%20açıldı", KODU = "012", ACIKLAMA = "Kontak Açıldı" };
                                 _secilenIndex = 0;
                                 break;
                             case 13:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "KONTAK_KAPATILDI", GRUP_TANIMI = "Kontak%20kapatıldı", KODU = "013", ACIKLAMA = "Kontak Kapatıldı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "KONTAK_KAPATILDI", GRUP_TANIMI = "Kontak%20kapatıldı", KODU = "013", ACIKLAMA = "Kontak Kapatıldı" };
                                 _secilenIndex = 0;
                                 break;
                             case 14:
@@ -741,11 +738,11 @@ namespace SocketAsyncServer
                                 _secilenIndex = 0;
                                 break;
                             case 21:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "021", ACIKLAMA = "GPS Arızası" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "021", ACIKLAMA = "GPS Arızası" };
                                 _secilenIndex = 0;
                                 break;
                             case 22:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "022", ACIKLAMA = "Rolanti Süresi Aşıldı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "022", ACIKLAMA = "Rolanti Süresi Aşıldı" };
                                 _secilenIndex = 0;
                                 break;
                             case 23:
@@ -787,7 +784,7 @@ namespace SocketAsyncServer
                                 break;
                             case 28:
                                 // IDLE SPEDD 
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "004", ACIKLAMA = "Maksimum Duraklama Zamanı Aşıldı", DATA = _get_message._msj.UYDUDAN_HIZ + "" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "004", ACIKLAMA = "Maksimum Duraklama Zamanı Aşıldı", DATA = _msj.UYDUDAN_HIZ + "" };
                                 _secilenIndex = 0;
                                 break;
                             case 29:
@@ -808,7 +805,7 @@ namespace SocketAsyncServer
                                 break;
                             case 33:
                                 // 31 center
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "VIRAJ_IHLALI", GRUP_TANIMI = "Viraj%20ihlali", KODU = "033", ACIKLAMA = "Viraj Alarmı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "VIRAJ_IHLALI", GRUP_TANIMI = "Viraj%20ihlali", KODU = "033", ACIKLAMA = "Viraj Alarmı" };
                                 _secilenIndex = 8;
                                 break;
                             case 34:
@@ -889,11 +886,11 @@ namespace SocketAsyncServer
                                 _secilenIndex = 0;
                                 break;
                             case 55:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "KASIS_ALARMI", GRUP_TANIMI = "Kasis%20alarmı", KODU = "055", ACIKLAMA = "Kasis Alarmı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "KASIS_ALARMI", GRUP_TANIMI = "Kasis%20alarmı", KODU = "055", ACIKLAMA = "Kasis Alarmı" };
                                 _secilenIndex = 4;
                                 break;
                             case 56:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "VIRAJ_IHLALI", GRUP_TANIMI = "Viraj%20ihlali", KODU = "056", ACIKLAMA = "Tehlikeli Viraj Alarmı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "VIRAJ_IHLALI", GRUP_TANIMI = "Viraj%20ihlali", KODU = "056", ACIKLAMA = "Tehlikeli Viraj Alarmı" };
                                 _secilenIndex = 4;
                                 break;
                             case 57:
@@ -905,38 +902,38 @@ namespace SocketAsyncServer
                                 _secilenIndex = 2;
                                 break;
                             case 59:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "059", ACIKLAMA = "Düşük batarya Alarmı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "059", ACIKLAMA = "Düşük batarya Alarmı" };
                                 _secilenIndex = 0;
                                 break;
                             case 60:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "060", ACIKLAMA = "Batarya Tam Doldu" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "060", ACIKLAMA = "Batarya Tam Doldu" };
                                 _secilenIndex = 0;
                                 break;
                             case 61:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "061", ACIKLAMA = "Araç Çekiliyor" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "061", ACIKLAMA = "Araç Çekiliyor" };
                                 _secilenIndex = 0;
                                 break;
                             case 62:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "062", ACIKLAMA = "Cihaz Kapatıldı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "062", ACIKLAMA = "Cihaz Kapatıldı" };
                                 _secilenIndex = 0;
                                 break;
                             case 63:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "063", ACIKLAMA = "Cihaz Heraketli" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "063", ACIKLAMA = "Cihaz Heraketli" };
                                 _secilenIndex = 0;
                                 break;
                             case 64:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "064", ACIKLAMA = "Cihaz Duruyor" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "064", ACIKLAMA = "Cihaz Duruyor" };
                                 _secilenIndex = 0;
                                 break;
                             case 65:
                                 //exit floor control update 
                                 break;
                             case 66:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "VIRAJ_IHLALI", GRUP_TANIMI = "Viraj%20ihlali", KODU = "066", ACIKLAMA = "Viraj Alarmı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, GRUP_KODU = "VIRAJ_IHLALI", GRUP_TANIMI = "Viraj%20ihlali", KODU = "066", ACIKLAMA = "Viraj Alarmı" };
                                 _secilenIndex = 0;
                                 break;
                             case 67:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "067", ACIKLAMA = "Sim Kapağı Açıldı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "067", ACIKLAMA = "Sim Kapağı Açıldı" };
                                 _secilenIndex = 0;
                                 break;
                             case 68:
@@ -968,7 +965,7 @@ namespace SocketAsyncServer
                                 _secilenIndex = 0;
                                 break;
                             case 75:
-                                _get_message._msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "075", ACIKLAMA = "Akü Bağlantısı Yapıldı" };
+                                _msj.ALM = new dormelia.MSJ_ALM() { KAPALI = 0, KODU = "075", ACIKLAMA = "Akü Bağlantısı Yapıldı" };
                                 _secilenIndex = 0;
                                 break;
                             case 76:
@@ -1029,8 +1026,8 @@ namespace SocketAsyncServer
                             // The skip added to _secilenIndex includes the 2-character block code,
                             // while _okunanIndex skips only the data.
                             int _okunanIndex = 54 + _secilenIndex;
-                            string _indexPack = _sb.ToString(_okunanIndex, 2);
-                            switch (_indexPack)
+                            string _blokKodu = _sb.ToString(_okunanIndex, 2);
+                            switch (_blokKodu)
                             {
                                 case "00": //fix time data
                                     _secilenIndex += 6;
@@ -1086,19 +1083,19 @@ namespace SocketAsyncServer
                                                         // 256 in integer arithmetic. For example, s2="00"
                                                         // and s3="50" give 0x5000 = 20480, and 20480 / 256 =
                                                         // 80.
-                                                        _get_message._msj.CAN_HIZ = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3 + _s2) / 256));
+                                                        _msj.CAN_HIZ = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3 + _s2) / 256);
                                                         // Two-bit states map "00" to 1, "01" to 2, and any
                                                         // other value to 0. The same mapping is used for
                                                         // clutch, brake and cruise control.
-                                                        _get_message._msj.CAN_PARK_FRENI_DURUMU = Convert.ToDouble(_byte1.Substring(4, 2) == "00" ? 1 : _byte1.Substring(4, 2) == "01" ? 2 : 0);
-                                                        _get_message._msj.CAN_DEBRIYAJ_DURUMU = Convert.ToDouble(_byte2.Substring(0, 2) == "00" ? 1 : _byte2.Substring(0, 2) == "01" ? 2 : 0);
-                                                        _get_message._msj.CAN_FREN_DURUMU = Convert.ToDouble(_byte2.Substring(2, 2) == "00" ? 1 : _byte2.Substring(2, 2) == "01" ? 2 : 0);
-                                                        _get_message._msj.CAN_CRUISE_CONTROL_DURUMU = Convert.ToDouble(_byte2.Substring(6, 2) == "00" ? 1 : _byte2.Substring(6, 2) == "01" ? 2 : 0);
+                                                        _msj.CAN_PARK_FRENI_DURUMU = _byte1.Substring(4, 2) == "00" ? 1 : _byte1.Substring(4, 2) == "01" ? 2 : 0;
+                                                        _msj.CAN_DEBRIYAJ_DURUMU = _byte2.Substring(0, 2) == "00" ? 1 : _byte2.Substring(0, 2) == "01" ? 2 : 0;
+                                                        _msj.CAN_FREN_DURUMU = _byte2.Substring(2, 2) == "00" ? 1 : _byte2.Substring(2, 2) == "01" ? 2 : 0;
+                                                        _msj.CAN_CRUISE_CONTROL_DURUMU = _byte2.Substring(6, 2) == "00" ? 1 : _byte2.Substring(6, 2) == "01" ? 2 : 0;
                                                         break;
                                                     }
                                                 case "FEFC":
                                                     {
-                                                        _get_message._msj.CAN_YAKIT_DEPO_SEVIYE = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s2) * Convert.ToDouble("0" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "4")));
+                                                        _msj.CAN_YAKIT_DEPO_SEVIYE = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s2) * 0.4);
                                                         break;
                                                     }
                                                 case "FEC1": // Araç Toplam Kilometre  
@@ -1107,7 +1104,7 @@ namespace SocketAsyncServer
                                                         // s1), multiplied by 5 and divided by 1000 in
                                                         // integer arithmetic. For example, 2,000,000 gives
                                                         // 10,000.
-                                                        _get_message._msj.CAN_KM = Convert.ToDouble((dormelia.SABITLER.ConvertHexToInt(_s4 + _s3 + _s2 + _s1) * 5) / 1000);
+                                                        _msj.CAN_KM = Convert.ToDouble((dormelia.SABITLER.ConvertHexToInt(_s4 + _s3 + _s2 + _s1) * 5) / 1000);
                                                         break;
                                                     }
                                                 case "FD09": // Toplam yakıt tüketimi hassas değer
@@ -1115,25 +1112,25 @@ namespace SocketAsyncServer
                                                         // FD09 and FEE9 both write the same total fuel
                                                         // counter. Whichever record comes later in the block
                                                         // wins.
-                                                        _get_message._msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s8 + _s7 + _s6 + _s5) * Convert.ToDouble("0" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "001")));
+                                                        _msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s8 + _s7 + _s6 + _s5) * 0.001);
                                                         break;
                                                     }
                                                 case "FEE9": // Toplam yakıt tüketimi 
                                                     {
-                                                        _get_message._msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s8 + _s7 + _s6 + _s5) * Convert.ToDouble("0" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "5")));
+                                                        _msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s8 + _s7 + _s6 + _s5) * 0.5);
                                                         break;
                                                     }
                                                 case "F004": // Araç devri 
                                                     {
                                                         // RPM is the little-endian word s5 s4 × 0.125. For
                                                         // example, 0x3E80 = 16000 gives 2000.
-                                                        _get_message._msj.CAN_MOTOR_DEVRI = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s5 + _s4) * Convert.ToDouble("0" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "125")));
-                                                        _get_message._msj.CAN_MOTOR_TORK = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3)));
+                                                        _msj.CAN_MOTOR_DEVRI = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s5 + _s4) * 0.125);
+                                                        _msj.CAN_MOTOR_TORK = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3));
                                                         break;
                                                     }
                                                 case "FEEE": // Motor ısı 
                                                     {
-                                                        _get_message._msj.CAN_MOTOR_ISISI = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s1)));
+                                                        _msj.CAN_MOTOR_ISISI = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s1));
                                                         break;
                                                     }
                                                 case "FEF5": // ortam ısı 
@@ -1143,34 +1140,34 @@ namespace SocketAsyncServer
                                                         // gives 20. A raw value of 263 Kelvin goes through
                                                         // the else branch: 273 − 263 = 10, which is then
                                                         // negated to −10.
-                                                        _get_message._msj.CAN_ORTAM_SICAKLIGI = Convert.ToDouble(dormelia.SABITLER.ConvertHexToInt(_s5 + _s4) * Convert.ToDouble("0" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "03125"));
-                                                        if (_get_message._msj.CAN_ORTAM_SICAKLIGI > 273) {
-                                                            _get_message._msj.CAN_ORTAM_SICAKLIGI = _get_message._msj.CAN_ORTAM_SICAKLIGI - 273;
+                                                        _msj.CAN_ORTAM_SICAKLIGI = Convert.ToDouble(dormelia.SABITLER.ConvertHexToInt(_s5 + _s4) * 0.03125);
+                                                        if (_msj.CAN_ORTAM_SICAKLIGI > 273) {
+                                                            _msj.CAN_ORTAM_SICAKLIGI = _msj.CAN_ORTAM_SICAKLIGI - 273;
                                                         } else {
-                                                            _get_message._msj.CAN_ORTAM_SICAKLIGI = 273 - _get_message._msj.CAN_ORTAM_SICAKLIGI;
-                                                            _get_message._msj.CAN_ORTAM_SICAKLIGI = _get_message._msj.CAN_ORTAM_SICAKLIGI - (_get_message._msj.CAN_ORTAM_SICAKLIGI * 2);
+                                                            _msj.CAN_ORTAM_SICAKLIGI = 273 - _msj.CAN_ORTAM_SICAKLIGI;
+                                                            _msj.CAN_ORTAM_SICAKLIGI = _msj.CAN_ORTAM_SICAKLIGI - (_msj.CAN_ORTAM_SICAKLIGI * 2);
                                                         }
-                                                        _get_message._msj.CAN_ORTAM_SICAKLIGI = Math.Round(_get_message._msj.CAN_ORTAM_SICAKLIGI.Value, 2);
+                                                        _msj.CAN_ORTAM_SICAKLIGI = Math.Round(_msj.CAN_ORTAM_SICAKLIGI.Value, 2);
                                                         // Only readings under 100 degrees are copied into
                                                         // SENSOR_DEGER and turn on temperature tracking.
-                                                        if (_get_message._msj.CAN_ORTAM_SICAKLIGI.Value < 100) {
-                                                            _get_message._msj.SENSOR_DEGER = _get_message._msj.CAN_ORTAM_SICAKLIGI.Value;
-                                                            _get_message._msj.ISI_TAKIP = 1;
+                                                        if (_msj.CAN_ORTAM_SICAKLIGI.Value < 100) {
+                                                            _msj.SENSOR_DEGER = _msj.CAN_ORTAM_SICAKLIGI.Value;
+                                                            _msj.ISI_TAKIP = 1;
                                                         }
                                                         break;
                                                     }
                                                 case "FEF2":
                                                     {
-                                                        _get_message._msj.CAN_ORTALAMA_YAKIT_TUKETIMI = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s2 + _s1) * Convert.ToDouble("0" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "05")));
+                                                        _msj.CAN_ORTALAMA_YAKIT_TUKETIMI = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s2 + _s1) * 0.05);
                                                         // Instant consumption is the little-endian word s4
                                                         // s3 × 512.
-                                                        _get_message._msj.CAN_ANLIK_YAKIT_TUKETIMI = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s4 + _s3) * 512));
+                                                        _msj.CAN_ANLIK_YAKIT_TUKETIMI = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s4 + _s3) * 512);
                                                         break;
                                                     }
                                                 case "F003": // GAZ -PEDAL - TORK - YÜK 
                                                     {
-                                                        _get_message._msj.CAN_GAZ_PEDAL_DURUMU = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s2) * Convert.ToDouble("0" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "4")));
-                                                        _get_message._msj.CAN_MOTOR_YUKU = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3)));
+                                                        _msj.CAN_GAZ_PEDAL_DURUMU = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s2) * 0.4);
+                                                        _msj.CAN_MOTOR_YUKU = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3));
                                                         break;
                                                     }
                                                 case "F005": // Aktif vites tespit 
@@ -1180,37 +1177,37 @@ namespace SocketAsyncServer
 
                                                         // Convert.ToInt32 reads the bit string as decimal
                                                         // digits. For example, "00000011" becomes 11, not 3.
-                                                        _get_message._msj.CAN_AKTIF_VITES = Convert.ToDouble(Convert.ToInt32(_byte2));
-                                                        _get_message._msj.CAN_SECILEN_VITES = Convert.ToDouble(Convert.ToInt32(_byte1));
+                                                        _msj.CAN_AKTIF_VITES = Convert.ToInt32(_byte2);
+                                                        _msj.CAN_SECILEN_VITES = Convert.ToInt32(_byte1);
                                                         break;
                                                     }
                                                 case "FEE5": // motor saatı bilgisi 
                                                     {
-                                                        _get_message._msj.CAN_MOTOR_SAATI = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s4 + _s3 + _s2 + _s1) * Convert.ToDouble("0" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "05")));
+                                                        _msj.CAN_MOTOR_SAATI = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s4 + _s3 + _s2 + _s1) * 0.05);
                                                         break;
                                                     }
                                                 case "FEEA": // aks ağırlığı 
                                                     {
-                                                        _get_message._msj.CAN_AKS_AGIRLIGI = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3 + _s2) * Convert.ToDouble("0" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "5")));
+                                                        _msj.CAN_AKS_AGIRLIGI = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3 + _s2) * 0.5);
                                                         break;
                                                     }
                                                 case "FE70": // toplam ağırlık
                                                     {
-                                                        _get_message._msj.CAN_TOPLAM_BRUT_AGIRLIGI = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s4 + _s3) * 10));
+                                                        _msj.CAN_TOPLAM_BRUT_AGIRLIGI = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s4 + _s3) * 10);
                                                         break;
                                                     }
                                                 case "FEC0": // servis 
                                                     {
-                                                        _get_message._msj.CAN_SERVISE_KALAN_MESAFE = Convert.ToDouble(Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3 + _s2) * 5));
+                                                        _msj.CAN_SERVISE_KALAN_MESAFE = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s3 + _s2) * 5);
                                                         break;
                                                     }
                                                 case "FD7D": // Tüm değerler 
                                                     {
-                                                        MesajYonetimi_GetCanGosterge _get_gosterge = new MesajYonetimi_GetCanGosterge();
+                                                        CanGostergeBlogu _blok = new CanGostergeBlogu();
                                                         // Loads the gauge code list configured for this
                                                         // IMEI. If no entry matches this record's block ID,
                                                         // the record is ignored.
-                                                        List<dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI> _gostergeler = dormelia.SABITLER.GetCanGosterge(_get_message._msj.IMEI, true);
+                                                        List<dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI> _gostergeler = dormelia.SABITLER.GetCanGosterge(_msj.IMEI, true);
                                                         string _byte1 = dormelia.SABITLER.ConvertHexToBinary(_s1);
                                                         string _byte2 = dormelia.SABITLER.ConvertHexToBinary(_s2);
                                                         string _byte3 = dormelia.SABITLER.ConvertHexToBinary(_s3);
@@ -1222,10 +1219,10 @@ namespace SocketAsyncServer
 
                                                         // The low four bits are kept as a digit string read
                                                         // in decimal. For example, "0011" gives 11. Lookups
-                                                        // through _get_gosterge use this value.
-                                                        _get_gosterge._blokId = Convert.ToInt32(_byte1.Substring(4, 4));
+                                                        // through _blok use this value.
+                                                        _blok._blokId = Convert.ToInt32(_byte1.Substring(4, 4));
 
-                                                        if (_gostergeler.Find(_get_gosterge.BlokVar)==null) {
+                                                        if (_gostergeler.Find(_blok.BlokVar)==null) {
                                                             break;
                                                         }
 
@@ -1233,49 +1230,49 @@ namespace SocketAsyncServer
                                                         // 3 for the gauge and bits 5 to 7 for its status.
                                                         // Byte 1 holds only a gauge value, because its low
                                                         // nibble is the block ID.
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne1 = _gostergeler.Find(_get_gosterge.Gosterge1);
-                                                        _oGlsne1.DEGER = _byte1.Substring(1, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge1 = _gostergeler.Find(_blok.Gosterge1);
+                                                        _gosterge1.DEGER = _byte1.Substring(1, 3);
 
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne2Dur = _gostergeler.Find(_get_gosterge.Gosterge2Durum);
-                                                        _oGlsne2Dur.DEGER = _byte2.Substring(5, 3);
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne2 = _gostergeler.Find(_get_gosterge.Gosterge2);
-                                                        _oGlsne2.DEGER = _byte2.Substring(1, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge2Durum = _gostergeler.Find(_blok.Gosterge2Durum);
+                                                        _gosterge2Durum.DEGER = _byte2.Substring(5, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge2 = _gostergeler.Find(_blok.Gosterge2);
+                                                        _gosterge2.DEGER = _byte2.Substring(1, 3);
 
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne3Dur = _gostergeler.Find(_get_gosterge.Gosterge3Durum);
-                                                        _oGlsne3Dur.DEGER = _byte3.Substring(5, 3);
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne3 = _gostergeler.Find(_get_gosterge.Gosterge3);
-                                                        _oGlsne3.DEGER = _byte3.Substring(1, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge3Durum = _gostergeler.Find(_blok.Gosterge3Durum);
+                                                        _gosterge3Durum.DEGER = _byte3.Substring(5, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge3 = _gostergeler.Find(_blok.Gosterge3);
+                                                        _gosterge3.DEGER = _byte3.Substring(1, 3);
 
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne4Dur = _gostergeler.Find(_get_gosterge.Gosterge4Durum);
-                                                        _oGlsne4Dur.DEGER = _byte4.Substring(5, 3);
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne4 = _gostergeler.Find(_get_gosterge.Gosterge4);
-                                                        _oGlsne4.DEGER = _byte4.Substring(1, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge4Durum = _gostergeler.Find(_blok.Gosterge4Durum);
+                                                        _gosterge4Durum.DEGER = _byte4.Substring(5, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge4 = _gostergeler.Find(_blok.Gosterge4);
+                                                        _gosterge4.DEGER = _byte4.Substring(1, 3);
 
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne5Dur = _gostergeler.Find(_get_gosterge.Gosterge5Durum);
-                                                        _oGlsne5Dur.DEGER = _byte5.Substring(5, 3);
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne5 = _gostergeler.Find(_get_gosterge.Gosterge5);
-                                                        _oGlsne5.DEGER = _byte5.Substring(1, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge5Durum = _gostergeler.Find(_blok.Gosterge5Durum);
+                                                        _gosterge5Durum.DEGER = _byte5.Substring(5, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge5 = _gostergeler.Find(_blok.Gosterge5);
+                                                        _gosterge5.DEGER = _byte5.Substring(1, 3);
 
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne6Dur = _gostergeler.Find(_get_gosterge.Gosterge6Durum);
-                                                        _oGlsne6Dur.DEGER = _byte6.Substring(5, 3);
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne6 = _gostergeler.Find(_get_gosterge.Gosterge6);
-                                                        _oGlsne6.DEGER = _byte6.Substring(1, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge6Durum = _gostergeler.Find(_blok.Gosterge6Durum);
+                                                        _gosterge6Durum.DEGER = _byte6.Substring(5, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge6 = _gostergeler.Find(_blok.Gosterge6);
+                                                        _gosterge6.DEGER = _byte6.Substring(1, 3);
 
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne7Dur = _gostergeler.Find(_get_gosterge.Gosterge7Durum);
-                                                        _oGlsne7Dur.DEGER = _byte7.Substring(5, 3);
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne7 = _gostergeler.Find(_get_gosterge.Gosterge7);
-                                                        _oGlsne7.DEGER = _byte7.Substring(1, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge7Durum = _gostergeler.Find(_blok.Gosterge7Durum);
+                                                        _gosterge7Durum.DEGER = _byte7.Substring(5, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge7 = _gostergeler.Find(_blok.Gosterge7);
+                                                        _gosterge7.DEGER = _byte7.Substring(1, 3);
 
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne8Dur = _gostergeler.Find(_get_gosterge.Gosterge8Durum);
-                                                        _oGlsne8Dur.DEGER = _byte8.Substring(5, 3);
-                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _oGlsne8 = _gostergeler.Find(_get_gosterge.Gosterge8);
-                                                        _oGlsne8.DEGER = _byte8.Substring(1, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge8Durum = _gostergeler.Find(_blok.Gosterge8Durum);
+                                                        _gosterge8Durum.DEGER = _byte8.Substring(5, 3);
+                                                        dormelia.CAN_ARAC_EKRAN_GOSTERGE_KODLARI _gosterge8 = _gostergeler.Find(_blok.Gosterge8);
+                                                        _gosterge8.DEGER = _byte8.Substring(1, 3);
 
                                                         // Produces "ISO_ID@TANIM_TR@DEGER" entries joined by
                                                         // ';'. The result is appended to any warnings
                                                         // already set by an earlier FD7D record.
                                                         for (int gls = 0; gls < _gostergeler.Count; ++gls) {
-                                                            _get_message._msj.CAN_ARAC_GOSTERGE_UYARILARI = _get_message._msj.CAN_ARAC_GOSTERGE_UYARILARI + (string.IsNullOrEmpty(_get_message._msj.CAN_ARAC_GOSTERGE_UYARILARI) ? "" : ";") + _gostergeler[gls].ISO_ID + "@" + _gostergeler[gls].TANIM_TR + "@" + _gostergeler[gls].DEGER;
+                                                            _msj.CAN_ARAC_GOSTERGE_UYARILARI = _msj.CAN_ARAC_GOSTERGE_UYARILARI + (string.IsNullOrEmpty(_msj.CAN_ARAC_GOSTERGE_UYARILARI) ? "" : ";") + _gostergeler[gls].ISO_ID + "@" + _gostergeler[gls].TANIM_TR + "@" + _gostergeler[gls].DEGER;
                                                         }
                                                         break;
                                                     }
@@ -1284,7 +1281,7 @@ namespace SocketAsyncServer
 
                                                         string _byte1 = dormelia.SABITLER.ConvertHexToBinary(_s1);
 
-                                                        _get_message._msj.CAN_ARAC_KAPILARI = _byte1.Substring(0, 2);
+                                                        _msj.CAN_ARAC_KAPILARI = _byte1.Substring(0, 2);
 
 
                                                         break;
@@ -1294,7 +1291,7 @@ namespace SocketAsyncServer
                                                         // Tachograph speed is the little-endian word s8 s7
                                                         // divided by 256 in integer arithmetic, the same
                                                         // scaling as FEF1.
-                                                        _get_message._msj.TAKOGRAF_HIZ = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s8 + _s7) / 256);
+                                                        _msj.TAKOGRAF_HIZ = Convert.ToInt32(dormelia.SABITLER.ConvertHexToInt(_s8 + _s7) / 256);
 
                                                         string _byte1 = dormelia.SABITLER.ConvertHexToBinary(_s1);
                                                         string _byte2 = dormelia.SABITLER.ConvertHexToBinary(_s2);
@@ -1306,141 +1303,141 @@ namespace SocketAsyncServer
                                                         // default set before the loop.
                                                         if (_byte4.Substring(0, 2) == "00")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_YON = dormelia.TAKOGRAF_YON.ILERI;
+                                                            _msj.TAKOGRAF_YON = dormelia.TAKOGRAF_YON.ILERI;
                                                         }
                                                         if (_byte4.Substring(0, 2) == "01")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_YON = dormelia.TAKOGRAF_YON.GERI;
+                                                            _msj.TAKOGRAF_YON = dormelia.TAKOGRAF_YON.GERI;
                                                         }
 
                                                         if (_byte4.Substring(2, 2) == "00")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_PERFORMANS = dormelia.TAKOGRAF_PERFORMANS.NORMAL_PERFORMANS;
+                                                            _msj.TAKOGRAF_PERFORMANS = dormelia.TAKOGRAF_PERFORMANS.NORMAL_PERFORMANS;
                                                         }
                                                         if (_byte4.Substring(2, 2) == "01")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_PERFORMANS = dormelia.TAKOGRAF_PERFORMANS.PERFORMANS_ANALIZ;
+                                                            _msj.TAKOGRAF_PERFORMANS = dormelia.TAKOGRAF_PERFORMANS.PERFORMANS_ANALIZ;
                                                         }
 
                                                         if (_byte4.Substring(6, 2) == "00")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_ALARM = dormelia.TAKOGRAF_ALARM.ALARM_YOK;
+                                                            _msj.TAKOGRAF_ALARM = dormelia.TAKOGRAF_ALARM.ALARM_YOK;
                                                         }
                                                         if (_byte4.Substring(6, 2) == "01")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_ALARM = dormelia.TAKOGRAF_ALARM.ALARM_VAR;
+                                                            _msj.TAKOGRAF_ALARM = dormelia.TAKOGRAF_ALARM.ALARM_VAR;
                                                         }
 
                                                         if (_byte3.Substring(2, 2) == "00")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_KART = dormelia.TAKOGRAF_SURUCU_2_KART.KART_TAKILIDEGIL;
+                                                            _msj.TAKOGRAF_SURUCU_2_KART = dormelia.TAKOGRAF_SURUCU_2_KART.KART_TAKILIDEGIL;
                                                         }
                                                         if (_byte3.Substring(2, 2) == "01")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_KART = dormelia.TAKOGRAF_SURUCU_2_KART.KART_TAKILI;
+                                                            _msj.TAKOGRAF_SURUCU_2_KART = dormelia.TAKOGRAF_SURUCU_2_KART.KART_TAKILI;
                                                         }
 
                                                         // Four-bit driving-time states, one value each;
                                                         // "1110" is an error, "1111" not available.
                                                         if (_byte3.Substring(4, 4) == "0000")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.NORMAL;
+                                                            _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.NORMAL;
                                                         }
                                                         if (_byte3.Substring(4, 4) == "0001")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_4_SAAT_15_DK_KALDI;
+                                                            _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_4_SAAT_15_DK_KALDI;
                                                         }
                                                         if (_byte3.Substring(4, 4) == "0010")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_4_SAAT_DODU;
+                                                            _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_4_SAAT_DODU;
                                                         }
                                                         if (_byte3.Substring(4, 4) == "0011")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_9_SAAT_15_DK_KALDI;
+                                                            _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_9_SAAT_15_DK_KALDI;
                                                         }
                                                         if (_byte3.Substring(4, 4) == "0100")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUSU_9_SAAT_DOLDU;
+                                                            _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUSU_9_SAAT_DOLDU;
                                                         }
                                                         if (_byte3.Substring(4, 4) == "0101")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_16_SAAT_15_DK_KALDI;
+                                                            _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_16_SAAT_15_DK_KALDI;
                                                         }
                                                         if (_byte3.Substring(4, 4) == "0110")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_16_SAAT_DOLDU;
+                                                            _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.SURUS_16_SAAT_DOLDU;
                                                         }
                                                         if (_byte3.Substring(4, 4) == "1110")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.HATA_OLUSTU;
+                                                            _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.HATA_OLUSTU;
                                                         }
                                                         if (_byte3.Substring(4, 4) == "1111")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.OKUNAMIYOR;
+                                                            _msj.TAKOGRAF_SURUCU_2_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_2_SURUS_ANALIZI.OKUNAMIYOR;
                                                         }
 
                                                         if (_byte2.Substring(0, 2) == "00")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_HIZ_IHLALI = dormelia.TAKOGRAF_HIZ_IHLALI.YOK;
+                                                            _msj.TAKOGRAF_HIZ_IHLALI = dormelia.TAKOGRAF_HIZ_IHLALI.YOK;
                                                         }
                                                         if (_byte2.Substring(0, 2) == "01")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_HIZ_IHLALI = dormelia.TAKOGRAF_HIZ_IHLALI.VAR;
+                                                            _msj.TAKOGRAF_HIZ_IHLALI = dormelia.TAKOGRAF_HIZ_IHLALI.VAR;
                                                         }
 
                                                         if (_byte2.Substring(2, 2) == "00")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_KART = dormelia.TAKOGRAF_SURUCU_1_KART.KART_TAKILIDEGIL;
+                                                            _msj.TAKOGRAF_SURUCU_1_KART = dormelia.TAKOGRAF_SURUCU_1_KART.KART_TAKILIDEGIL;
                                                         }
                                                         if (_byte2.Substring(2, 2) == "01")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_KART = dormelia.TAKOGRAF_SURUCU_1_KART.KART_TAKILI;
+                                                            _msj.TAKOGRAF_SURUCU_1_KART = dormelia.TAKOGRAF_SURUCU_1_KART.KART_TAKILI;
                                                         }
 
                                                         if (_byte2.Substring(4, 4) == "0000")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.NORMAL;
+                                                            _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.NORMAL;
                                                         }
                                                         if (_byte2.Substring(4, 4) == "0001")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_4_SAAT_15_DK_KALDI;
+                                                            _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_4_SAAT_15_DK_KALDI;
                                                         }
                                                         if (_byte2.Substring(4, 4) == "0010")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_4_SAAT_DODU;
+                                                            _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_4_SAAT_DODU;
                                                         }
                                                         if (_byte2.Substring(4, 4) == "0011")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_9_SAAT_15_DK_KALDI;
+                                                            _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_9_SAAT_15_DK_KALDI;
                                                         }
                                                         if (_byte2.Substring(4, 4) == "0100")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUSU_9_SAAT_DOLDU;
+                                                            _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUSU_9_SAAT_DOLDU;
                                                         }
                                                         if (_byte2.Substring(4, 4) == "0101")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_16_SAAT_15_DK_KALDI;
+                                                            _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_16_SAAT_15_DK_KALDI;
                                                         }
                                                         if (_byte2.Substring(4, 4) == "0110")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_16_SAAT_DOLDU;
+                                                            _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.SURUS_16_SAAT_DOLDU;
                                                         }
                                                         if (_byte2.Substring(4, 4) == "1110")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.HATA_OLUSTU;
+                                                            _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.HATA_OLUSTU;
                                                         }
                                                         if (_byte2.Substring(4, 4) == "1111")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.OKUNAMIYOR;
+                                                            _msj.TAKOGRAF_SURUCU_1_SURUS_ANALIZI = dormelia.TAKOGRAF_SURUCU_1_SURUS_ANALIZI.OKUNAMIYOR;
                                                         }
 
                                                         if (_byte1.Substring(0, 2) == "00")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_ARAC_HAREKETI = dormelia.TAKOGRAF_ARAC_HAREKETI.YOK;
+                                                            _msj.TAKOGRAF_ARAC_HAREKETI = dormelia.TAKOGRAF_ARAC_HAREKETI.YOK;
                                                         }
                                                         if (_byte1.Substring(0, 2) == "01")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_ARAC_HAREKETI = dormelia.TAKOGRAF_ARAC_HAREKETI.VAR;
+                                                            _msj.TAKOGRAF_ARAC_HAREKETI = dormelia.TAKOGRAF_ARAC_HAREKETI.VAR;
                                                         }
 
                                                         // Three-bit work states for driver 2 (bits 2 to 4)
@@ -1448,44 +1445,44 @@ namespace SocketAsyncServer
                                                         // keep the undefined default.
                                                         if (_byte1.Substring(2, 3) == "000")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.RESET;
+                                                            _msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.RESET;
                                                         }
                                                         if (_byte1.Substring(2, 3) == "010")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.CALISMA;
+                                                            _msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.CALISMA;
                                                         }
                                                         if (_byte1.Substring(2, 3) == "011")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.SURUS;
+                                                            _msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.SURUS;
                                                         }
                                                         if (_byte1.Substring(2, 3) == "110")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.HATA_OLUSTU;
+                                                            _msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.HATA_OLUSTU;
                                                         }
                                                         if (_byte1.Substring(2, 3) == "111")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.OKUNAMIYOR;
+                                                            _msj.TAKOGRAF_SURUCU_2_CALISMA_DURUMU = dormelia.SURUCU_2_CALISMA_DURUMU.OKUNAMIYOR;
                                                         }
 
                                                         if (_byte1.Substring(5, 3) == "000")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.RESET;
+                                                            _msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.RESET;
                                                         }
                                                         if (_byte1.Substring(5, 3) == "010")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.CALISMA;
+                                                            _msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.CALISMA;
                                                         }
                                                         if (_byte1.Substring(5, 3) == "011")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.SURUS;
+                                                            _msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.SURUS;
                                                         }
                                                         if (_byte1.Substring(5, 3) == "110")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.HATA_OLUSTU;
+                                                            _msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.HATA_OLUSTU;
                                                         }
                                                         if (_byte1.Substring(5, 3) == "111")
                                                         {
-                                                            _get_message._msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.OKUNAMIYOR;
+                                                            _msj.TAKOGRAF_SURUCU_1_CALISMA_DURUMU = dormelia.SURUCU_1_CALISMA_DURUMU.OKUNAMIYOR;
                                                         }
 
                                                         break;
@@ -1499,7 +1496,7 @@ namespace SocketAsyncServer
                                     }
                                     catch (Exception ex)
                                     {
-                                        logYonetimi.logYaz("CAN kaydı okunamadı: " + _get_message._msj.IMEI + " " + ex.Message);
+                                        logYonetimi.logYaz("CAN kaydı okunamadı: " + _msj.IMEI + " " + ex.Message);
                                         _secilenIndex = _blokSonu;
                                     }
                                     break;
@@ -1542,14 +1539,13 @@ namespace SocketAsyncServer
                                     break;
                                 case "0E":
                                     // Satlit sayısı 
-                                    int? _uyduSayisi = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(_okunanIndex + 2, 2));
-                                    _get_message._msj.UYDU_SAYISI = _uyduSayisi;
+                                    _msj.UYDU_SAYISI = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(_okunanIndex + 2, 2));
                                     _okunanIndex += 2;
                                     _secilenIndex += 4;
                                     break;
                                 case "0F":
                                     // Yükseklik 
-                                    _get_message._msj.YUKSEKLIK = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(_okunanIndex + 2, 4));
+                                    _msj.YUKSEKLIK = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(_okunanIndex + 2, 4));
                                     _okunanIndex += 4;
                                     _secilenIndex += 6;
                                     break;
@@ -1562,15 +1558,15 @@ namespace SocketAsyncServer
                                     // Each axis is one hex byte. Positive values go into the
                                     // right, forward or up fields, and everything else into the
                                     // opposite field.
-                                    _get_message._msj.G_X = dormelia.SABITLER.ConvertHexToInt(_sb.ToString((_okunanIndex + 2), 2));
-                                    _get_message._msj.G_Y = dormelia.SABITLER.ConvertHexToInt(_sb.ToString((_okunanIndex + 4), 2));
-                                    _get_message._msj.G_Z = dormelia.SABITLER.ConvertHexToInt(_sb.ToString((_okunanIndex + 6), 2));
-                                    _get_message._msj.G_X_SAG = _get_message._msj.G_X > 0 ? _get_message._msj.G_X.Value : 0;
-                                    _get_message._msj.G_X_SOL = _get_message._msj.G_X > 0 ? 0 : _get_message._msj.G_X.Value;
-                                    _get_message._msj.G_Y_ONE = _get_message._msj.G_Y > 0 ? _get_message._msj.G_Y.Value : 0;
-                                    _get_message._msj.G_Y_ARKAYA = _get_message._msj.G_Y > 0 ? 0 : _get_message._msj.G_Y.Value;
-                                    _get_message._msj.G_Z_YUKARI = _get_message._msj.G_Z > 0 ? _get_message._msj.G_Z.Value : 0;
-                                    _get_message._msj.G_Z_ASSAGI = _get_message._msj.G_Z > 0 ? 0 : _get_message._msj.G_Z.Value;
+                                    _msj.G_X = dormelia.SABITLER.ConvertHexToInt(_sb.ToString((_okunanIndex + 2), 2));
+                                    _msj.G_Y = dormelia.SABITLER.ConvertHexToInt(_sb.ToString((_okunanIndex + 4), 2));
+                                    _msj.G_Z = dormelia.SABITLER.ConvertHexToInt(_sb.ToString((_okunanIndex + 6), 2));
+                                    _msj.G_X_SAG = _msj.G_X > 0 ? _msj.G_X.Value : 0;
+                                    _msj.G_X_SOL = _msj.G_X > 0 ? 0 : _msj.G_X.Value;
+                                    _msj.G_Y_ONE = _msj.G_Y > 0 ? _msj.G_Y.Value : 0;
+                                    _msj.G_Y_ARKAYA = _msj.G_Y > 0 ? 0 : _msj.G_Y.Value;
+                                    _msj.G_Z_YUKARI = _msj.G_Z > 0 ? _msj.G_Z.Value : 0;
+                                    _msj.G_Z_ASSAGI = _msj.G_Z > 0 ? 0 : _msj.G_Z.Value;
                                     _okunanIndex += 6;
                                     _secilenIndex += 8;
                                     break;
@@ -1585,15 +1581,15 @@ namespace SocketAsyncServer
                                         // from 4 hex characters after a 2-hex port number. Ports
                                         // 0, 1 and 2 fill separate fields, and any other port is
                                         // skipped over without being stored.
-                                        _get_message._msj.TRANSPARAN_DATA = _sb.ToString((_okunanIndex + 8), _veriUzunlugu.Value);
+                                        _msj.TRANSPARAN_DATA = _sb.ToString((_okunanIndex + 8), _veriUzunlugu.Value);
                                     }
                                     else if (_port == 1)
                                     {
-                                        _get_message._msj.TRANSPARAN_DATA2 = _sb.ToString((_okunanIndex + 8), _veriUzunlugu.Value);
+                                        _msj.TRANSPARAN_DATA2 = _sb.ToString((_okunanIndex + 8), _veriUzunlugu.Value);
                                     }
                                     else if (_port == 2)
                                     {
-                                        _get_message._msj.TRANSPARAN_DATA3 = _sb.ToString((_okunanIndex + 8), _veriUzunlugu.Value);
+                                        _msj.TRANSPARAN_DATA3 = _sb.ToString((_okunanIndex + 8), _veriUzunlugu.Value);
                                     }
 
                                     // The block spans code (2) + port (2) + length (4) + data. For
@@ -1613,8 +1609,8 @@ namespace SocketAsyncServer
                                     break;
                                 case "15":
                                     //Analog usb nfc boarit button 
-                                    string _ttpe = _sb.ToString(_okunanIndex + 2, 2);
-                                    if (_ttpe == "01")
+                                    string _tip = _sb.ToString(_okunanIndex + 2, 2);
+                                    if (_tip == "01")
                                     {
                                         string _deger1 = _sb.ToString((_okunanIndex + 6), 4);
                                         if (_deger1 != "0000")
@@ -1622,28 +1618,28 @@ namespace SocketAsyncServer
                                             // Raw ADC counts × 0.80586 × 11 / 10000. For example,
                                             // 1000 gives about 0.886. A raw "0000" leaves the
                                             // analog value unset rather than storing 0.
-                                            _get_message._msj.ANALOG1 = Convert.ToDouble(((dormelia.SABITLER.ConvertHexToInt(_deger1) * 0.80586) * 11) / 10000);
+                                            _msj.ANALOG1 = Convert.ToDouble(((dormelia.SABITLER.ConvertHexToInt(_deger1) * 0.80586) * 11) / 10000);
                                         }
                                     }
-                                    if (_ttpe == "02")
+                                    if (_tip == "02")
                                     {
                                         string _deger1 = _sb.ToString((_okunanIndex + 6), 4);
                                         if (_deger1 != "0000")
                                         {
-                                            _get_message._msj.ANALOG1 = Convert.ToDouble(((dormelia.SABITLER.ConvertHexToInt(_deger1) * 0.80586) * 11) / 10000);
+                                            _msj.ANALOG1 = Convert.ToDouble(((dormelia.SABITLER.ConvertHexToInt(_deger1) * 0.80586) * 11) / 10000);
                                         }
                                         string _deger2 = _sb.ToString((_okunanIndex + 12), 4);
                                         if (_deger2 != "0000")
                                         {
-                                            _get_message._msj.ANALOG2 = Convert.ToDouble(((dormelia.SABITLER.ConvertHexToInt(_deger2) * 0.80586) * 11) / 10000);
+                                            _msj.ANALOG2 = Convert.ToDouble(((dormelia.SABITLER.ConvertHexToInt(_deger2) * 0.80586) * 11) / 10000);
                                         }
                                     }
 
                                     // Type "01" carries one 4-character value and type "02"
                                     // carries two. Any other type advances nothing, so the next
                                     // pass rereads this block.
-                                    _okunanIndex += _ttpe == "01" ? 8 : _ttpe == "02" ? 14 : 0;
-                                    _secilenIndex += _ttpe == "01" ? 10 : _ttpe == "02" ? 16 : 0;
+                                    _okunanIndex += _tip == "01" ? 8 : _tip == "02" ? 14 : 0;
+                                    _secilenIndex += _tip == "01" ? 10 : _tip == "02" ? 16 : 0;
                                     break;
                                 case "16":
                                     // kart geçme , tek tangram 
@@ -1660,7 +1656,7 @@ namespace SocketAsyncServer
                                     break;
                                 case "19":
                                     // pil durumu 
-                                    _get_message._msj.PIL_YUZDESI = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(_okunanIndex + 2, 2));
+                                    _msj.PIL_YUZDESI = dormelia.SABITLER.ConvertHexToInt(_sb.ToString(_okunanIndex + 2, 2));
                                     _okunanIndex += 2;
                                     _secilenIndex += 4;
                                     break;
@@ -1705,7 +1701,7 @@ namespace SocketAsyncServer
                                     for (int i = 0; i < _surucuSayisi; i++)
                                     {
                                         string _surucuSurusBilgisi = _sb.ToString(_okunanIndex, 16);
-                                        _get_message._msj.TAKOGRAF_SURUCU_NUMARASI = _get_message._msj.TAKOGRAF_SURUCU_NUMARASI + (string.IsNullOrEmpty(_get_message._msj.TAKOGRAF_SURUCU_NUMARASI) ? _surucuSurusBilgisi : "-" + _surucuSurusBilgisi);
+                                        _msj.TAKOGRAF_SURUCU_NUMARASI = _msj.TAKOGRAF_SURUCU_NUMARASI + (string.IsNullOrEmpty(_msj.TAKOGRAF_SURUCU_NUMARASI) ? _surucuSurusBilgisi : "-" + _surucuSurusBilgisi);
                                         _okunanIndex += 16;
                                         _secilenIndex += 16;
                                     }
@@ -1716,7 +1712,7 @@ namespace SocketAsyncServer
                             // End of payload reached: enrich with vehicle details, stamp any alarm
                             // with server time, and run alarm checks and project hooks. A null
                             // from getMsjAracDetay drops the whole message.
-                            dormelia.MSJ _cozumle = getMsjAracDetay(_get_message._msj);
+                            dormelia.MSJ _cozumle = getMsjAracDetay(_msj);
                             if (_cozumle == null)
                             {
                                 return null;

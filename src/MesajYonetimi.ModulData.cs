@@ -190,7 +190,7 @@ namespace SocketAsyncServer
                         l1.Add(string.Format("{0:0.00}", 999));
                         l1.Add(string.Format("{0:0.00}", 999));
                         sensor1.SEN = l1.ToArray();
-                        return sensor1; ;
+                        return sensor1;
                     }
 
                 case "MODUL_2":

@@ -31,14 +31,14 @@ namespace SocketAsyncServer
             try {
                 if (_msj != null && !string.IsNullOrEmpty(_msj.IMEI))
                 {
-                    List<CAN_ARAC_EKRAN_GOSTERGE_KODLARI> yuksekVoltajlar = SABITLER.GetCanGosterge(_msj.IMEI, false);
-                    if (yuksekVoltajlar != null && yuksekVoltajlar.Count > 0)
+                    List<CAN_ARAC_EKRAN_GOSTERGE_KODLARI> yananGostergeler = SABITLER.GetCanGosterge(_msj.IMEI, false);
+                    if (yananGostergeler != null && yananGostergeler.Count > 0)
                     {
                         if (string.IsNullOrEmpty(_msj.CAN_ARAC_GOSTERGE_UYARILARI))
                         {
-                            for (int i = 0; i < yuksekVoltajlar.Count; i++)
+                            for (int i = 0; i < yananGostergeler.Count; i++)
                             {
-                                _msj.CAN_ARAC_GOSTERGE_UYARILARI = _msj.CAN_ARAC_GOSTERGE_UYARILARI + (i == 0 ? "" : ";") + yuksekVoltajlar[i].ISO_ID + "@@" + yuksekVoltajlar[i].DEGER;
+                                _msj.CAN_ARAC_GOSTERGE_UYARILARI = _msj.CAN_ARAC_GOSTERGE_UYARILARI + (i == 0 ? "" : ";") + yananGostergeler[i].ISO_ID + "@@" + yananGostergeler[i].DEGER;
                             }
 
                         }
@@ -48,59 +48,59 @@ namespace SocketAsyncServer
 
 
 
-                    GelenSocketInfo go = SABITLER._sockets.Find(x => x.IMEI == _msj.IMEI);
-                    ARAC_DETAY ad = SABITLER.getAracDetay(_msj.IMEI, 0);
+                    GelenSocketInfo soket = SABITLER._sockets.Find(x => x.IMEI == _msj.IMEI);
+                    ARAC_DETAY detay = SABITLER.getAracDetay(_msj.IMEI, 0);
 
 
                     // Plausibility checks need both the previous message held for this socket and
                     // the stored vehicle detail; for the first message from a device there is
                     // nothing to compare against and the raw values pass through.
-                    if (go != null && ad != null && go.MSJ_ONCEKI != null)
+                    if (soket != null && detay != null && soket.MSJ_ONCEKI != null)
                     {
 
-                        if(go.MSJ_ONCEKI.CAN_HIZ != null && _msj.CAN_HIZ != null)
+                        if(soket.MSJ_ONCEKI.CAN_HIZ != null && _msj.CAN_HIZ != null)
                         {
                             // A jump of more than 100 between consecutive CAN speeds, or the value
                             // 255, is treated as a bad reading. Example: previous 40, now 190
                             // gives a difference of 150, so the stored vehicle detail values
                             // replace speed and the pedal and brake states.
-                            if(Math.Abs(_msj.CAN_HIZ.Value - go.MSJ_ONCEKI.CAN_HIZ.Value) > 100 || _msj.CAN_HIZ.Value == 255)
+                            if(Math.Abs(_msj.CAN_HIZ.Value - soket.MSJ_ONCEKI.CAN_HIZ.Value) > 100 || _msj.CAN_HIZ.Value == 255)
                             {
                                 // If the stored CAN speed is itself 255, satellite speed is used
                                 // instead so the bad marker is not copied back into the message.
-                                _msj.CAN_HIZ = ad.CAN_HIZ == 255 ? _msj.UYDUDAN_HIZ : ad.CAN_HIZ;
-                                _msj.CAN_PARK_FRENI_DURUMU = ad.CAN_PARK_FRENI_DURUMU;
-                                _msj.CAN_DEBRIYAJ_DURUMU = ad.CAN_DEBRIYAJ_DURUMU;
-                                _msj.CAN_FREN_DURUMU = ad.CAN_FREN_DURUMU;
+                                _msj.CAN_HIZ = detay.CAN_HIZ == 255 ? _msj.UYDUDAN_HIZ : detay.CAN_HIZ;
+                                _msj.CAN_PARK_FRENI_DURUMU = detay.CAN_PARK_FRENI_DURUMU;
+                                _msj.CAN_DEBRIYAJ_DURUMU = detay.CAN_DEBRIYAJ_DURUMU;
+                                _msj.CAN_FREN_DURUMU = detay.CAN_FREN_DURUMU;
                             }
                         }
 
-                        if (go.MSJ_ONCEKI.CAN_KM != null && _msj.CAN_KM != null)
+                        if (soket.MSJ_ONCEKI.CAN_KM != null && _msj.CAN_KM != null)
                         {
                             // Odometer readings more than 10 apart from the previous message are
                             // replaced by the stored value. Example: previous 120000, now 120015
                             // is rejected.
-                            if (Math.Abs(_msj.CAN_KM.Value - go.MSJ_ONCEKI.CAN_KM.Value) > 10)
+                            if (Math.Abs(_msj.CAN_KM.Value - soket.MSJ_ONCEKI.CAN_KM.Value) > 10)
                             {
-                                _msj.CAN_KM = ad.CAN_KM;
+                                _msj.CAN_KM = detay.CAN_KM;
                             }
                         }
-                        if (go.MSJ_ONCEKI.CAN_YAKIT_DEPO_SEVIYE != null && _msj.CAN_YAKIT_DEPO_SEVIYE != null)
+                        if (soket.MSJ_ONCEKI.CAN_YAKIT_DEPO_SEVIYE != null && _msj.CAN_YAKIT_DEPO_SEVIYE != null)
                         {
                             // Fuel level changes larger than 25 between two messages are treated
                             // as sensor noise and the stored level is used.
-                            if (Math.Abs(_msj.CAN_YAKIT_DEPO_SEVIYE.Value - go.MSJ_ONCEKI.CAN_YAKIT_DEPO_SEVIYE.Value) > 25)
+                            if (Math.Abs(_msj.CAN_YAKIT_DEPO_SEVIYE.Value - soket.MSJ_ONCEKI.CAN_YAKIT_DEPO_SEVIYE.Value) > 25)
                             {
-                                _msj.CAN_YAKIT_DEPO_SEVIYE = ad.CAN_YAKIT_DEPO_SEVIYE;
+                                _msj.CAN_YAKIT_DEPO_SEVIYE = detay.CAN_YAKIT_DEPO_SEVIYE;
                             }
                         }
-                        if (go.MSJ_ONCEKI.TAKOGRAF_HIZ != null && _msj.TAKOGRAF_HIZ != null)
+                        if (soket.MSJ_ONCEKI.TAKOGRAF_HIZ != null && _msj.TAKOGRAF_HIZ != null)
                         {
                             // Same 100 limit as the CAN speed check, applied to tachograph speed,
                             // but without a 255 test.
-                            if (Math.Abs(_msj.TAKOGRAF_HIZ.Value - go.MSJ_ONCEKI.TAKOGRAF_HIZ.Value) > 100)
+                            if (Math.Abs(_msj.TAKOGRAF_HIZ.Value - soket.MSJ_ONCEKI.TAKOGRAF_HIZ.Value) > 100)
                             {
-                                _msj.TAKOGRAF_HIZ = ad.TAKOGRAF_HIZ;
+                                _msj.TAKOGRAF_HIZ = detay.TAKOGRAF_HIZ;
                             }
                         }                        
                     }
@@ -172,7 +172,7 @@ namespace SocketAsyncServer
                             // Each missing CAN field takes the last stored value for the vehicle,
                             // when it still has a stored detail, so the web client sees a full
                             // set. The stored detail is looked up again for each field rather
-                            // than reusing ad.
+                            // than reusing detay.
                             if (_msj.CAN_AKS_AGIRLIGI == null)
                             {
                                 _msj.CAN_AKS_AGIRLIGI = SABITLER.getAracDetay(_msj.IMEI, 0)?.CAN_AKS_AGIRLIGI;
@@ -311,19 +311,19 @@ namespace SocketAsyncServer
                                 // digits are kept, and the result gets a "TR" prefix.
                                 if (_msj.TAKOGRAF_SURUCU_NUMARASI.Length > 10)
                                 {
-                                    string tmp = SABITLER.HexString2Ascii(_msj.TAKOGRAF_SURUCU_NUMARASI.Replace("-", ""));
-                                    string tmp2 = "";
-                                    for (int i = 0; i < tmp.Length; i++)
+                                    string surucuNo = SABITLER.HexString2Ascii(_msj.TAKOGRAF_SURUCU_NUMARASI.Replace("-", ""));
+                                    string kartNo = "";
+                                    for (int i = 0; i < surucuNo.Length; i++)
                                     {
-                                        string tmp_ = tmp[i].ToString();
-                                        int? sayi = SABITLER.ConvertHexToInt(tmp_);
+                                        string karakter = surucuNo[i].ToString();
+                                        int? sayi = SABITLER.ConvertHexToInt(karakter);
                                         if (sayi != null)
                                         {
-                                            tmp2 = tmp2 + tmp[i].ToString();
+                                            kartNo = kartNo + surucuNo[i].ToString();
                                         }
                                     }
-                                    tmp2 = "TR" + tmp2;
-                                    atsDb.SURUCU_KART_NO = tmp2;
+                                    kartNo = "TR" + kartNo;
+                                    atsDb.SURUCU_KART_NO = kartNo;
                                 }
                                 atsDb.TARIH = _msj.TARIH_SAAT_CIHAZ.Value.ToString("dd.MM.yyyy HH:mm:ss");
                                 atsDb.TUR = "GPS";
@@ -344,8 +344,8 @@ namespace SocketAsyncServer
 
                             if (s != null && s.Connected)
                             {
-                                byte[] gonderilen4 = Encoding.ASCII.GetBytes("ok\n");
-                                s.Send(gonderilen4);
+                                byte[] gonderilen = Encoding.ASCII.GetBytes("ok\n");
+                                s.Send(gonderilen);
                             }
                         }
                         else if (_msj.MESAJ_KODU == "CREA_ORT")
@@ -354,8 +354,8 @@ namespace SocketAsyncServer
                             _msj.CAN_YAKIT_DEPO_SEVIYE = 0;
                             if (s != null && s.Connected)
                             {
-                                byte[] gonderilen4 = Encoding.ASCII.GetBytes("ok\n");
-                                s.Send(gonderilen4);
+                                byte[] gonderilen = Encoding.ASCII.GetBytes("ok\n");
+                                s.Send(gonderilen);
                             }
                         }
                         else if (_msj.MESAJ_KODU == "CREA_ATS")
@@ -368,8 +368,8 @@ namespace SocketAsyncServer
                             _msj.DURUMLAR.YOLCU_EMNIYET_KEMERI = 1;
                             if (s != null && s.Connected)
                             {
-                                byte[] gonderilen4 = Encoding.ASCII.GetBytes("ok\n");
-                                s.Send(gonderilen4);
+                                byte[] gonderilen = Encoding.ASCII.GetBytes("ok\n");
+                                s.Send(gonderilen);
                             }
                         }
 

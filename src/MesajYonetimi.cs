@@ -4,7 +4,6 @@ using SocketIOClient;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO.Ports;
 using System.Net.Sockets;
 using System.Threading;
 using System.Timers;
@@ -71,7 +70,7 @@ namespace SocketAsyncServer
         {
             try
             {
-                MSJ msgj = new MSJ();
+                MSJ msj = new MSJ();
                 // The sender address is read once and passed with every piece of a batch.
                 string ip = SocketAsyncServer.dormelia.SABITLER.onlyGetIPString(s.RemoteEndPoint.ToString());
                 // A batch is detected only when "!@" appears past index 0; each piece with more
@@ -84,8 +83,8 @@ namespace SocketAsyncServer
                     {
                         if (dt1[i].Length > 5)
                         {
-                            msgj = mesajCozumle(dt1[i] + "!");
-                            msjCozumle(msgj, ip, s);
+                            msj = mesajCozumle(dt1[i] + "!");
+                            msjCozumle(msj, ip, s);
                         }
                     }
                 }
@@ -98,19 +97,19 @@ namespace SocketAsyncServer
                     {
                         if (dt1[i].Length > 5)
                         {
-                            msgj = mesajCozumle(dt1[i] + "C");
-                            msjCozumle(msgj, ip, s);
+                            msj = mesajCozumle(dt1[i] + "C");
+                            msjCozumle(msj, ip, s);
                         }
                     }
                 }
                 else
                 {
-                    msgj = mesajCozumle(hamMsg);
-                    msjCozumle(msgj, ip, s);
+                    msj = mesajCozumle(hamMsg);
+                    msjCozumle(msj, ip, s);
                 }
                 // For a batch, only the last decoded piece is returned; earlier pieces are still
                 // handed to msjCozumle.
-                return msgj; ;
+                return msj;
             }
             catch (Exception)
             {
