@@ -38,8 +38,8 @@ namespace SocketAsyncServer
                         // Only X and Y are summed; Z must be present on both messages but never
                         // enters the difference. Example: previous X=3,Y=4 (sum 7), current
                         // X=-2,Y=1 (sum -1) gives a difference of 8, which must exceed gForce.
-                        var odeme_gforce_toplam = sckts[i].MSJ_ONCEKI.G_X.Value + sckts[i].MSJ_ONCEKI.G_Y.Value;
-                        var odeme_gforce_esitsizlik = Math.Abs(odeme_gforce_toplam - (msj.G_X.Value + msj.G_Y.Value));
+                        var onceki_gforce_toplam = sckts[i].MSJ_ONCEKI.G_X.Value + sckts[i].MSJ_ONCEKI.G_Y.Value;
+                        var gforce_esitsizlik = Math.Abs(onceki_gforce_toplam - (msj.G_X.Value + msj.G_Y.Value));
                         // Previous speed minus current, so this is positive only when the vehicle
                         // slowed down. Example: 90 then 60 gives 30, and with hizP=25 the speed
                         // test passes. The guard's "previous speed >= hizP" fails for a null
@@ -52,7 +52,7 @@ namespace SocketAsyncServer
                         // All three tests must hold: speed drop above hizP, X+Y change above
                         // gForce, and fewer than 5 seconds between messages. hizP is also the
                         // minimum previous speed required by the guard above.
-                        if ((hizca_esitsizlik > hizP) && (odeme_gforce_esitsizlik > gForce) && (5 > gecen_sure.TotalSeconds))
+                        if ((hizca_esitsizlik > hizP) && (gforce_esitsizlik > gForce) && (5 > gecen_sure.TotalSeconds))
                         {
                             // Set before the inserts, so the flag stays set even if a database
                             // write below throws.
@@ -135,13 +135,13 @@ namespace SocketAsyncServer
                                     // for example "34ABC12 - Ani Fren Alarmı Oldu, 25/30".
                                     cmd.Parameters.Add(new SqlParameter("@TESPIT_TURU", msj.PLAKA + " - Ani Fren Alarmı Oldu, " + hizP.ToString() + "/" + hizca_esitsizlik.ToString()));
                                     cmd.Parameters.Add(new SqlParameter("@IMEI", msj.IMEI));
-                                    cmd.Parameters.Add(new SqlParameter("@ENLEM", msj.ENLEM.HasValue ? msj.ENLEM.Value : (double)0));
-                                    cmd.Parameters.Add(new SqlParameter("@BOYLAM", msj.BOYLAM.HasValue ? msj.BOYLAM.Value : (double)0));
+                                    cmd.Parameters.Add(new SqlParameter("@ENLEM", msj.ENLEM.HasValue ? msj.ENLEM.Value : 0));
+                                    cmd.Parameters.Add(new SqlParameter("@BOYLAM", msj.BOYLAM.HasValue ? msj.BOYLAM.Value : 0));
                                     // The nullable fallbacks here never take effect, because the
                                     // guard above already required ENLEM, BOYLAM and UYDUDAN_HIZ.
                                     cmd.Parameters.Add(new SqlParameter("@HIZ", msj.UYDUDAN_HIZ.HasValue ? msj.UYDUDAN_HIZ.Value : 0));
-                                    cmd.Parameters.Add(new SqlParameter("@KM", msj.CAN_KM.HasValue ? msj.CAN_KM.Value : (double)0));
-                                    cmd.Parameters.Add(new SqlParameter("@YAKIT_SAYACI", msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI.HasValue ? msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI.Value : (double)0));
+                                    cmd.Parameters.Add(new SqlParameter("@KM", msj.CAN_KM.HasValue ? msj.CAN_KM.Value : 0));
+                                    cmd.Parameters.Add(new SqlParameter("@YAKIT_SAYACI", msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI.HasValue ? msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI.Value : 0));
                                     // .Value is safe only because the guard required LS_FIRMA_ID.
                                     cmd.Parameters.Add(new SqlParameter("@LS_FIRMA_ID", msj.LS_FIRMA_ID.Value));
                                     cmd.Parameters.Add(new SqlParameter("@TESPIT_DEGERI", hizca_esitsizlik.ToString()));
@@ -239,15 +239,15 @@ namespace SocketAsyncServer
                         msj.G_X.HasValue && msj.G_Y.HasValue && msj.G_Z.HasValue && msj.UYDUDAN_HIZ.HasValue && msj.TARIH_SAAT_SUNUCU.HasValue && sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.HasValue &&
                         msj.ENLEM.HasValue && msj.BOYLAM.HasValue && msj.LS_FIRMA_ID.HasValue && sckts[i].MSJ_ONCEKI.ENLEM.HasValue && sckts[i].MSJ_ONCEKI.BOYLAM.HasValue && msj.UYDUDAN_HIZ >= hizP && msj.DURUMLAR != null && msj.YON.HasValue)
                     {
-                        var odeme_gforce_toplam = sckts[i].MSJ_ONCEKI.G_X.Value + sckts[i].MSJ_ONCEKI.G_Y.Value;
-                        var odeme_gforce_esitsizlik = Math.Abs(odeme_gforce_toplam - (msj.G_X.Value + msj.G_Y.Value));
+                        var onceki_gforce_toplam = sckts[i].MSJ_ONCEKI.G_X.Value + sckts[i].MSJ_ONCEKI.G_Y.Value;
+                        var gforce_esitsizlik = Math.Abs(onceki_gforce_toplam - (msj.G_X.Value + msj.G_Y.Value));
                         // Current speed minus previous, positive only on a speed increase.
                         // Example: 40 then 75 gives 35.
                         var hizca_esitsizlik = msj.UYDUDAN_HIZ.Value - sckts[i].MSJ_ONCEKI.UYDUDAN_HIZ.Value;
                         var gecen_sure = msj.TARIH_SAAT_SUNUCU.Value - sckts[i].MSJ_ONCEKI.TARIH_SAAT_SUNUCU.Value;
                         // The same three thresholds as braking: speed rise above hizP, X+Y change
                         // above gForce, and under 5 seconds of server time between the messages.
-                        if ((hizca_esitsizlik > hizP) && (odeme_gforce_esitsizlik > gForce) && (5 > gecen_sure.TotalSeconds))
+                        if ((hizca_esitsizlik > hizP) && (gforce_esitsizlik > gForce) && (5 > gecen_sure.TotalSeconds))
                         {
                             // Set before the inserts, so the flag stays set even if a database
                             // write below throws.
@@ -330,11 +330,11 @@ namespace SocketAsyncServer
                                     // <limit>/<rise>".
                                     cmd.Parameters.Add(new SqlParameter("@TESPIT_TURU", msj.PLAKA + " - Ani Hızlanma Alarmı Oldu, " + hizP.ToString() + "/" + hizca_esitsizlik.ToString()));
                                     cmd.Parameters.Add(new SqlParameter("@IMEI", msj.IMEI));
-                                    cmd.Parameters.Add(new SqlParameter("@ENLEM", msj.ENLEM.HasValue ? msj.ENLEM.Value : (double)0));
-                                    cmd.Parameters.Add(new SqlParameter("@BOYLAM", msj.BOYLAM.HasValue ? msj.BOYLAM.Value : (double)0));
+                                    cmd.Parameters.Add(new SqlParameter("@ENLEM", msj.ENLEM.HasValue ? msj.ENLEM.Value : 0));
+                                    cmd.Parameters.Add(new SqlParameter("@BOYLAM", msj.BOYLAM.HasValue ? msj.BOYLAM.Value : 0));
                                     cmd.Parameters.Add(new SqlParameter("@HIZ", msj.UYDUDAN_HIZ.HasValue ? msj.UYDUDAN_HIZ.Value : 0));
-                                    cmd.Parameters.Add(new SqlParameter("@KM", msj.CAN_KM.HasValue ? msj.CAN_KM.Value : (double)0));
-                                    cmd.Parameters.Add(new SqlParameter("@YAKIT_SAYACI", msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI.HasValue ? msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI.Value : (double)0));
+                                    cmd.Parameters.Add(new SqlParameter("@KM", msj.CAN_KM.HasValue ? msj.CAN_KM.Value : 0));
+                                    cmd.Parameters.Add(new SqlParameter("@YAKIT_SAYACI", msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI.HasValue ? msj.CAN_TOPLAM_YAKIT_TUKETIM_SAYACI.Value : 0));
                                     cmd.Parameters.Add(new SqlParameter("@LS_FIRMA_ID", msj.LS_FIRMA_ID.Value));
                                     cmd.Parameters.Add(new SqlParameter("@TESPIT_DEGERI", hizca_esitsizlik.ToString()));
                                     cmd.Parameters.Add(new SqlParameter("@PLAKA", msj.PLAKA));

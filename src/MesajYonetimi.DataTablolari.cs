@@ -437,11 +437,11 @@ namespace SocketAsyncServer
 
                     SOKET_KAYIT_LOG sKayitLog = new SOKET_KAYIT_LOG();
 
-                    bool resalt = SABITLER._soketKayitLog.TryGetValue(ort[i].SENSOR_ID, out sKayitLog);
+                    bool bulundu = SABITLER._soketKayitLog.TryGetValue(ort[i].SENSOR_ID, out sKayitLog);
 
                     // On first sight a sensor is only registered with the current time, and its
                     // row is written only if KAYIT forces it.
-                    if (!resalt)
+                    if (!bulundu)
                     {
                         isAdd = false;
                         SABITLER._soketKayitLog.Add(ort[i].SENSOR_ID, new SOKET_KAYIT_LOG
@@ -520,9 +520,9 @@ namespace SocketAsyncServer
                 // For a class type, TryGetValue sets sKayitLog to null on a miss, so the new
                 // instance created above is discarded. The null check further down depends on
                 // this.
-                bool resalt = SABITLER._soketKayitLog.TryGetValue(mm.IMEI, out sKayitLog);
+                bool bulundu = SABITLER._soketKayitLog.TryGetValue(mm.IMEI, out sKayitLog);
 
-                if (!resalt)
+                if (!bulundu)
                 {
                     isInsert = true;
                     SABITLER._soketKayitLog.Add(mm.IMEI, new SOKET_KAYIT_LOG
@@ -590,9 +590,9 @@ namespace SocketAsyncServer
                 bool isInsert = false;
                 SOKET_KAYIT_LOG sKayitLog = new SOKET_KAYIT_LOG();
 
-                bool resalt = SABITLER._soketKayitLog.TryGetValue(mm.IMEI, out sKayitLog);
+                bool bulundu = SABITLER._soketKayitLog.TryGetValue(mm.IMEI, out sKayitLog);
 
-                if (!resalt)
+                if (!bulundu)
                 {
                     isInsert = true;
                     SABITLER._soketKayitLog.Add(mm.IMEI, new SOKET_KAYIT_LOG

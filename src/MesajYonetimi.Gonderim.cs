@@ -29,7 +29,7 @@ namespace SocketAsyncServer
                 {
                     // The body is read only so the response is fully consumed before disposal; its
                     // content is not used.
-                    string output = reader.ReadToEnd();
+                    reader.ReadToEnd();
                 }
             }
             catch (Exception ex)
@@ -56,7 +56,7 @@ namespace SocketAsyncServer
                 using (WebResponse response = request.GetResponse())
                 using (StreamReader reader = new StreamReader(response.GetResponseStream()))
                 {
-                    string output = reader.ReadToEnd();
+                    reader.ReadToEnd();
                 }
             }
             catch (Exception ex)
@@ -65,7 +65,7 @@ namespace SocketAsyncServer
             }
         }
 
-        private void sendIoSoket(string msj, string bsk)
+        private void sendIoSoket(string msj, string baslik)
         {
             try
             {
@@ -73,7 +73,7 @@ namespace SocketAsyncServer
                 // is passed to gonderAsync.
                 if (msj != "mesaj")
                 {
-                    _ioSoket.gonderAsync(bsk, msj);
+                    _ioSoket.gonderAsync(baslik, msj);
                 }
             }
             catch (Exception ex)

@@ -5,7 +5,6 @@ using SocketAsyncServer.dormelia;
 using System.Net.Sockets;
 using Npgsql;
 using System.Web.Script.Serialization;
-using System.Web.UI.WebControls.Expressions;
 using SocketIOClient;
 
 namespace SocketAsyncServer

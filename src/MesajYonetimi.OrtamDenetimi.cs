@@ -93,11 +93,11 @@ namespace SocketAsyncServer
                                         {
                                             if (sensorDeger > item.DEGER)
                                             {
-                                                bool _r = setOrtamDenetimiEylemKayit(item, data, msj);
+                                                bool kaydedildi = setOrtamDenetimiEylemKayit(item, data, msj);
                                                 // The pending entry is kept when recording fails, so
                                                 // the next matching reading tries again without
                                                 // waiting out the delay a second time.
-                                                if (_r)
+                                                if (kaydedildi)
                                                     SABITLER._ortamDenetimiOlay.RemoveAll(x => x.IMEI == msj.IMEI && x.SENERYO_ID == item.SENERYO_ID);
                                             }
                                             else
@@ -143,8 +143,8 @@ namespace SocketAsyncServer
                                         {
                                             if (item.DEGER > sensorDeger)
                                             {
-                                                bool _r = setOrtamDenetimiEylemKayit(item, data, msj);
-                                                if (_r)
+                                                bool kaydedildi = setOrtamDenetimiEylemKayit(item, data, msj);
+                                                if (kaydedildi)
                                                     SABITLER._ortamDenetimiOlay.RemoveAll(x => x.IMEI == msj.IMEI && x.SENERYO_ID == item.SENERYO_ID);
                                             }
                                             else
@@ -190,8 +190,8 @@ namespace SocketAsyncServer
                                         {
                                             if (item.DEGER == sensorDeger)
                                             {
-                                                bool _r = setOrtamDenetimiEylemKayit(item, data, msj);
-                                                if (_r)
+                                                bool kaydedildi = setOrtamDenetimiEylemKayit(item, data, msj);
+                                                if (kaydedildi)
                                                     SABITLER._ortamDenetimiOlay.RemoveAll(x => x.IMEI == msj.IMEI && x.SENERYO_ID == item.SENERYO_ID);
                                             }
                                             else
@@ -229,25 +229,25 @@ namespace SocketAsyncServer
             return true;
         }
 
-        private bool setOrtamDenetimiEylemKayit(ORTAM_DENETIMI_OLAYLAR olaylar, ORTRAM_DENETIMI_SENSOR_ARSIV_DATA arsiv, MSJ msj)
+        private bool setOrtamDenetimiEylemKayit(ORTAM_DENETIMI_OLAYLAR kural, ORTRAM_DENETIMI_SENSOR_ARSIV_DATA arsiv, MSJ msj)
         {
             try
             {
                 // A scenario with no cached last event is recorded at once. After a restart the
                 // cache starts empty, so each scenario can fire once without checking its repeat
                 // interval.
-                ORTAM_DENETIMI_OLAYLAR olay = SABITLER._ortamDenetimiEylemler.Find(x => x.SENERYO_ID == olaylar.SENERYO_ID);
+                ORTAM_DENETIMI_OLAYLAR olay = SABITLER._ortamDenetimiEylemler.Find(x => x.SENERYO_ID == kural.SENERYO_ID);
                 if (olay == null)
-                    return setOrtamdenetimiEylemKaydet(olaylar, arsiv, msj);
+                    return setOrtamDenetimiEylemKaydet(kural, arsiv, msj);
                 else
                 {
                     // An action repeats only after OLAY_TEKRAR_ZAMANI minutes have passed since
                     // the last recorded event for the scenario. Example: last event 10:00 with a
                     // value of 15 means readings before 10:15 are only logged.
-                    if (DateTime.Now > olay.SON_OLAY_TARIHI.Value.AddMinutes(olaylar.OLAY_TEKRAR_ZAMANI))
-                        return setOrtamdenetimiEylemKaydet(olaylar, arsiv, msj);
+                    if (DateTime.Now > olay.SON_OLAY_TARIHI.Value.AddMinutes(kural.OLAY_TEKRAR_ZAMANI))
+                        return setOrtamDenetimiEylemKaydet(kural, arsiv, msj);
                     else
-                        logYonetimi.logYaz(string.Format("Eylem tekrar zamanı bekleniyor, IMEI: {0} SENSOR: {1}", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID));
+                        logYonetimi.logYaz(string.Format("Eylem tekrar zamanı bekleniyor, IMEI: {0} SENSOR: {1}", kural.MODUL_ID, kural.TUR + "-" + kural.SENSOR_ID));
                 }
 
                 // Returns true when the action was skipped for the repeat interval, and the
@@ -265,7 +265,7 @@ namespace SocketAsyncServer
         /// Stamps the event time in the database and in the cache, then loads the scenario's
         /// contact actions and sends one notification per contact.
         /// </summary>
-        private bool setOrtamdenetimiEylemKaydet(ORTAM_DENETIMI_OLAYLAR olaylar, ORTRAM_DENETIMI_SENSOR_ARSIV_DATA arsiv, MSJ msj)
+        private bool setOrtamDenetimiEylemKaydet(ORTAM_DENETIMI_OLAYLAR kural, ORTRAM_DENETIMI_SENSOR_ARSIV_DATA arsiv, MSJ msj)
         {
             try
             {
@@ -274,7 +274,7 @@ namespace SocketAsyncServer
                     // The row is matched on the rule's ID, not its scenario ID.
                     using (SqlCommand comm = new SqlCommand("update ORTAM_DENETIMI_SENSORLER set SON_OLAY_TARIHI = GETDATE() where ID = @ID", conn))
                     {
-                        comm.Parameters.Add(new SqlParameter("@ID", olaylar.ID));
+                        comm.Parameters.Add(new SqlParameter("@ID", kural.ID));
                         conn.Open();
                         comm.ExecuteNonQuery();
                     }
@@ -284,11 +284,11 @@ namespace SocketAsyncServer
                 // The cache holds one entry per scenario. The old entry is removed before the new
                 // one is added so Find in setOrtamDenetimiEylemKayit sees only the latest
                 // SON_OLAY_TARIHI.
-                SABITLER._ortamDenetimiEylemler.RemoveAll(x => x.SENERYO_ID == olaylar.SENERYO_ID);
+                SABITLER._ortamDenetimiEylemler.RemoveAll(x => x.SENERYO_ID == kural.SENERYO_ID);
                 // The in-memory time uses the server clock, while the database row uses GETDATE().
                 // The repeat check reads only the in-memory value.
-                olaylar.SON_OLAY_TARIHI = DateTime.Now;
-                SABITLER._ortamDenetimiEylemler.Add(olaylar);
+                kural.SON_OLAY_TARIHI = DateTime.Now;
+                SABITLER._ortamDenetimiEylemler.Add(kural);
 
                 List<KULLANICILAR> eylemler = new List<KULLANICILAR>();
                 using (SqlConnection conn = new SqlConnection(SABITLER.ConnectionStrTracing))
@@ -309,7 +309,7 @@ where e.SENARYO_ID = @SENARYO_ID
                         conn.Open();
                         // Parameters must be added before ExecuteReader runs. Opening the
                         // connection first has no effect on this.
-                        comm.Parameters.Add(new SqlParameter("@SENARYO_ID", olaylar.SENERYO_ID));
+                        comm.Parameters.Add(new SqlParameter("@SENARYO_ID", kural.SENERYO_ID));
                         SqlDataReader data = comm.ExecuteReader();
                         while (data.Read())
                         {
@@ -344,9 +344,9 @@ where e.SENARYO_ID = @SENARYO_ID
                 // _islem is empty for TUR values other than ISI and GIRIS, and the message is
                 // built with an empty alarm name.
                 string _islem = string.Empty;
-                if (olaylar.TUR == "ISI")
+                if (kural.TUR == "ISI")
                     _islem = "isi";
-                else if (olaylar.TUR == "GIRIS")
+                else if (kural.TUR == "GIRIS")
                     _islem = "kapi";
 
                 // Each contact gets a single channel, checked in the order SMS, mail, then call,
@@ -356,53 +356,53 @@ where e.SENARYO_ID = @SENARYO_ID
                     if (eylemler[i].BILDIRIM_SMS == 1)
                     {
                         string isi_degeri = string.Empty;
-                        if (olaylar.ISI_DEGER == 1)
+                        if (kural.ISI_DEGER == 1)
                         {
                             // The value is the difference between the current reading and the
                             // reading stored when the pending condition was first seen. Without a
                             // delay there is no stored reading and the difference is zero.
                             isi_degeri = string.Format("{0:00.00}", (msj.SENSOR_DEGER - (arsiv != null ? arsiv.ISI_DEGER : msj.SENSOR_DEGER))) + " C";
 
-                            logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1} ISI_KAYBI: {2}", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID, isi_degeri));
+                            logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1} ISI_KAYBI: {2}", kural.MODUL_ID, kural.TUR + "-" + kural.SENSOR_ID, isi_degeri));
                         }
 
                         string _sms = msj.PLAKA + " Plakali aracinizda " + _islem + " alarmi olusmustur ";
-                        if (olaylar.ISI_DEGER == 1)
+                        if (kural.ISI_DEGER == 1)
                             _sms += "Alarm sonlandiginda olusan isi farki " + isi_degeri;
                         else
                             _sms += "Aracin isisi " + msj.SENSOR_DEGER;
 
                         sendSms(eylemler[i].GSM, _sms);
 
-                        if (olaylar.ISI_DEGER != 1)
-                            logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1}C", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID));
+                        if (kural.ISI_DEGER != 1)
+                            logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1}C", kural.MODUL_ID, kural.TUR + "-" + kural.SENSOR_ID));
                     }
                     else if (eylemler[i].BILDIRIM_EMAIL == 1)
                     {
                         // The mail always reports the raw sensor value with two decimals, even for
                         // rules that report a difference by SMS.
-                        sendMail(msj.PLAKA + " Plakalı araçınızda, " + olaylar.TUR + " alarmı oluşmuştur.", "Aracın Isısı: " + string.Format("{0:00.00}", msj.SENSOR_DEGER) + " C", eylemler[i].EMAIL, string.Empty);
+                        sendMail(msj.PLAKA + " Plakalı araçınızda, " + kural.TUR + " alarmı oluşmuştur.", "Aracın Isısı: " + string.Format("{0:00.00}", msj.SENSOR_DEGER) + " C", eylemler[i].EMAIL, string.Empty);
                     }
                     else if (eylemler[i].BILDIRIM_SESLI_ARAMA == 1)
                     {
                         string isi_degeri = string.Empty;
-                        if (olaylar.ISI_DEGER == 1)
+                        if (kural.ISI_DEGER == 1)
                         {
                             isi_degeri = string.Format("{0:00.00}", (msj.SENSOR_DEGER - (arsiv != null ? arsiv.ISI_DEGER : msj.SENSOR_DEGER))) + " C";
-                            logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1} ISI_KAYBI: {2}", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID, isi_degeri));
+                            logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1} ISI_KAYBI: {2}", kural.MODUL_ID, kural.TUR + "-" + kural.SENSOR_ID, isi_degeri));
                         }
 
                         // The call uses the same text as the SMS.
                         string _sms = msj.PLAKA + " Plakali aracinizda " + _islem + " alarmi olusmustur ";
-                        if (olaylar.ISI_DEGER == 1)
+                        if (kural.ISI_DEGER == 1)
                             _sms += "Alarm sonlandiginda olusan isi farki " + isi_degeri;
                         else
                             _sms += "Aracin isisi " + msj.SENSOR_DEGER;
 
                         sendArama(eylemler[i].GSM, _sms);
 
-                        if (olaylar.ISI_DEGER != 1)
-                            logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1}C", olaylar.MODUL_ID, olaylar.TUR + "-" + olaylar.SENSOR_ID));
+                        if (kural.ISI_DEGER != 1)
+                            logYonetimi.logYaz(string.Format("Ortamdenetimi eylem oluştu, IMEI: {0} SENSOR: {1}C", kural.MODUL_ID, kural.TUR + "-" + kural.SENSOR_ID));
                     }
                 }
 

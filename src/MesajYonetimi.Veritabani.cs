@@ -1,20 +1,15 @@
-using Microsoft.AspNet.SignalR.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
 using SocketAsyncServer.dormelia;
-using Svg;
 using SocketIOClient;
 using System;
-using System.CodeDom;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Http;
-using System.Security.Policy;
-using System.Web.UI.HtmlControls;
 
 namespace SocketAsyncServer
 {
@@ -31,18 +26,18 @@ namespace SocketAsyncServer
                     // the same table waits until the send finishes.
                     lock (dt)
                     {
-                        using (SqlConnection cnnn = new SqlConnection(SABITLER.ConnectionStrTracing))
+                        using (SqlConnection con = new SqlConnection(SABITLER.ConnectionStrTracing))
                         {
-                            using (SqlCommand cmd = new SqlCommand(procedureName, cnnn))
+                            using (SqlCommand cmd = new SqlCommand(procedureName, con))
                             {
                                 // CommandTimeout is in seconds, so 10000 allows close to three
                                 // hours before the call is abandoned.
                                 cmd.CommandTimeout = 10000;
                                 cmd.CommandType = CommandType.StoredProcedure;
                                 cmd.Parameters.Add(new SqlParameter("@datatable", dt));
-                                cnnn.Open();
+                                con.Open();
                                 cmd.ExecuteNonQuery();
-                                cnnn.Close();
+                                con.Close();
                             }
                         }
                         return true;
@@ -80,9 +75,9 @@ namespace SocketAsyncServer
         public int _dtLogMessage = 0;
         public MesajYonetimi() { }
 
-        private static object _msjKayitKontyrol = new object();
-        private static object _ortKayitKontyrol = new object();
-        private static object _logKontyrol = new object();
+        private static object _msjKayitKontrol = new object();
+        private static object _ortKayitKontrol = new object();
+        private static object _logKontrol = new object();
 
         /// <summary>
         /// Writes a short ignition, GPS and sensor summary into the history of the device's open
@@ -147,16 +142,16 @@ end
 
 end
 ";
-                        using (SqlConnection cnnn = new SqlConnection(SABITLER.ConnectionStrTracing))
+                        using (SqlConnection con = new SqlConnection(SABITLER.ConnectionStrTracing))
                         {
-                            using (SqlCommand cmd = new SqlCommand(cmdText, cnnn))
+                            using (SqlCommand cmd = new SqlCommand(cmdText, con))
                             {
                                 cmd.Parameters.Add(new SqlParameter("@IMEI", msj.IMEI));
                                 cmd.Parameters.Add(new SqlParameter("@MSJ", msjTxt));
-                                cnnn.Open();
+                                con.Open();
                                 cmd.ExecuteNonQuery();
                             }
-                            cnnn.Close();
+                            con.Close();
                         }
                         // The timestamp moves only after a successful write, so a failed write is
                         // retried on the next message.

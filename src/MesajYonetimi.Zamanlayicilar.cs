@@ -19,7 +19,7 @@ namespace SocketAsyncServer
             {
                 // The timer stays off while the handler runs, so ticks never overlap. The finally
                 // block always turns it back on, even after an early return or an exception.
-                timerSOketKontrol.Enabled = false;
+                timerSoketKontrol.Enabled = false;
 
                 // Once 50 or more errors have gathered since the last tick, this tick only logs
                 // and clears them, and it skips the socket check. The count is also cleared on
@@ -104,7 +104,7 @@ namespace SocketAsyncServer
             }
             finally
             {
-                timerSOketKontrol.Enabled = true;
+                timerSoketKontrol.Enabled = true;
             }
         }
 
@@ -126,7 +126,7 @@ namespace SocketAsyncServer
             }
         }
 
-        private void timertimerIsEmriYeniCihaz_Elapsed(object sender, ElapsedEventArgs e)
+        private void timerIsEmriYeniCihaz_Elapsed(object sender, ElapsedEventArgs e)
         {
             try
             {
@@ -652,8 +652,8 @@ END CATCH
             try
             {
                 // Only alarms that have an end time are selected.
-                var uzak = SABITLER._alarmTakip.FindAll(x => x.BITIS_TARIHI != null);
-                if (uzak != null && uzak.Count > 0)
+                var bitenAlarmlar = SABITLER._alarmTakip.FindAll(x => x.BITIS_TARIHI != null);
+                if (bitenAlarmlar != null && bitenAlarmlar.Count > 0)
                 {
                 }
             }

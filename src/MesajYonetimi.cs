@@ -11,7 +11,7 @@ namespace SocketAsyncServer
 {
     public partial class MesajYonetimi
     {
-        System.Timers.Timer timerMain, timerProgramlama, timerSOketKontrol, timerProgramlamaYeni, timerIsEmriYeniCihaz, timerAlarmSonlandirma;
+        System.Timers.Timer timerMain, timerProgramlama, timerSoketKontrol, timerProgramlamaYeni, timerIsEmriYeniCihaz, timerAlarmSonlandirma;
         System.Diagnostics.EventLog eventLog1;
         public IoSoketYonetimi _ioSoket;
         public IoSoketYonetimi _ioSoketSsl;
@@ -37,9 +37,9 @@ namespace SocketAsyncServer
             timerProgramlama = new System.Timers.Timer(1000 * 5);
             timerProgramlama.Elapsed += new System.Timers.ElapsedEventHandler(timerProgramlama_Elapsed);
             timerProgramlama.Enabled = true;
-            timerSOketKontrol = new System.Timers.Timer(1000 * 10);
-            timerSOketKontrol.Elapsed += new System.Timers.ElapsedEventHandler(timerSoketKontrol_Elapsed);
-            timerSOketKontrol.Enabled = true;
+            timerSoketKontrol = new System.Timers.Timer(1000 * 10);
+            timerSoketKontrol.Elapsed += new System.Timers.ElapsedEventHandler(timerSoketKontrol_Elapsed);
+            timerSoketKontrol.Enabled = true;
             timerProgramlamaYeni = new System.Timers.Timer(1000 * 2);
             timerProgramlamaYeni.Elapsed += new System.Timers.ElapsedEventHandler(timerProgramlamaYeni_Elapsed);
             timerProgramlamaYeni.Enabled = true;

@@ -224,7 +224,7 @@ namespace SocketAsyncServer.Tests
         {
             MesajYonetimi m = WebeBagli();
             IoSoketYonetimi eski = m._ioSoket;
-            Ortam.Ata(m, "timerSOketKontrol", new System.Timers.Timer(int.MaxValue));
+            Ortam.Ata(m, "timerSoketKontrol", new System.Timers.Timer(int.MaxValue));
             SABITLER.hataSayisi = 0;
             SABITLER._ioSoketHataSayisi = 0;
             SABITLER._ioSoketHataSonZamani = null;
