@@ -313,25 +313,25 @@ where e.SENARYO_ID = @SENARYO_ID
                         SqlDataReader data = comm.ExecuteReader();
                         while (data.Read())
                         {
-                            object o = data["EYLEM_TURU"];
-                            KULLANICILAR _data = new KULLANICILAR();
+                            object eylemTuru = data["EYLEM_TURU"];
+                            KULLANICILAR kisi = new KULLANICILAR();
 
                             // Rows with a null EYLEM_TURU are skipped. Any other unrecognised type
                             // is added with no channel flag and produces no notification.
-                            if (o != DBNull.Value)
+                            if (eylemTuru != DBNull.Value)
                             {
-                                _data.ID = data["ID"] == DBNull.Value ? (int?)null : (int?)data["ID"];
-                                _data.EMAIL = data["MAIL"] == DBNull.Value ? "" : (string)data["MAIL"];
-                                _data.GSM = data["GSM"] == DBNull.Value ? "" : (string)data["GSM"];
+                                kisi.ID = data["ID"] == DBNull.Value ? (int?)null : (int?)data["ID"];
+                                kisi.EMAIL = data["MAIL"] == DBNull.Value ? "" : (string)data["MAIL"];
+                                kisi.GSM = data["GSM"] == DBNull.Value ? "" : (string)data["GSM"];
 
-                                if ((string)o == "ARAMA")
-                                    _data.BILDIRIM_SESLI_ARAMA = 1;
-                                else if ((string)o == "MAIL")
-                                    _data.BILDIRIM_EMAIL = 1;
-                                else if ((string)o == "SMS")
-                                    _data.BILDIRIM_SMS = 1;
+                                if ((string)eylemTuru == "ARAMA")
+                                    kisi.BILDIRIM_SESLI_ARAMA = 1;
+                                else if ((string)eylemTuru == "MAIL")
+                                    kisi.BILDIRIM_EMAIL = 1;
+                                else if ((string)eylemTuru == "SMS")
+                                    kisi.BILDIRIM_SMS = 1;
 
-                                eylemler.Add(_data);
+                                eylemler.Add(kisi);
                             }
                         }
                         // The reader is closed explicitly because it is not in a using block.
